@@ -1,0 +1,9 @@
+namespace OI2
+{
+    public enum ExtinguishContractState
+    {
+        Unsigned,
+        Signing,
+        Signed
+    }
+}

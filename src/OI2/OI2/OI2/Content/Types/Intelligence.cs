@@ -1,0 +1,9 @@
+namespace OI2
+{
+    public enum Intelligence
+    {
+        Rookie,
+        Skilled,
+        Master
+    }
+}

@@ -1,0 +1,13 @@
+namespace OI2
+{
+    public enum MapType
+    {
+        BuyOilfield,
+        SellOilfield,
+        DrillOilfield,
+        Expertise,
+        Information,
+        BuyTank,
+        SellOil
+    }
+}

@@ -1,0 +1,10 @@
+namespace OI2
+{
+    public enum MarkingType
+    {
+        None,
+        Great,
+        Fine,
+        Junk
+    }
+}

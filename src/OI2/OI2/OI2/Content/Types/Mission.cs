@@ -1,0 +1,10 @@
+namespace OI2
+{
+    public enum Mission
+    {
+        Time,
+        Capital,
+        Bankrupt,
+        Share
+    }
+}

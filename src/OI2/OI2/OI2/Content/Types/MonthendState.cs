@@ -1,0 +1,8 @@
+namespace OI2
+{
+    public enum MonthendState
+    {
+        CPU,
+        Coins
+    }
+}

@@ -1,0 +1,13 @@
+namespace OI2
+{
+    public enum  OfficeState
+    {
+        Briefcase,
+        Telephone,
+        Drawer,
+        Worldmap,
+        Computer,
+        Newspaper,
+        Calendar
+    }
+}

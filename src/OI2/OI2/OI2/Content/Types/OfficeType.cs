@@ -1,0 +1,10 @@
+namespace OI2
+{
+    public enum OfficeType
+    {
+        TypeA,
+        TypeB,
+        TypeC,
+        TypeD
+    }
+}

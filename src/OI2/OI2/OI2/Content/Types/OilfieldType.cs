@@ -1,0 +1,10 @@
+namespace OI2
+{
+    public enum OilfieldType
+    {
+        Desert,
+        Forest,
+        Snow,
+        Water
+    }
+}

@@ -1,0 +1,10 @@
+namespace OI2
+{
+    public enum Period
+    {
+        Short,
+        Medium,
+        Long,
+        OneMonth
+    }
+}

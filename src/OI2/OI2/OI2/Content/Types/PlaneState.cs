@@ -1,0 +1,8 @@
+namespace OI2
+{
+    public enum PlaneState
+    {
+        Waiting,
+        Flying
+    }
+}

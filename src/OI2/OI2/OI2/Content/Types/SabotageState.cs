@@ -1,0 +1,11 @@
+namespace OI2
+{
+    public enum SabotageState
+    {
+        Duration,
+        Company,
+        Target,
+        Continent,
+        Confirmation
+    }
+}

@@ -1,0 +1,10 @@
+namespace OI2
+{
+    public enum SingleBlendingType
+    {
+        FadeIn,
+        FadeOut,
+        SaturateIn,
+        SaturateOut
+    }
+}

@@ -1,0 +1,10 @@
+namespace OI2
+{
+    public enum SpiderState
+    {
+        Waiting,
+        Down,
+        Moving,
+        Up
+    }
+}

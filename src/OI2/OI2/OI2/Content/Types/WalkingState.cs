@@ -1,0 +1,12 @@
+namespace OI2
+{
+    public enum WalkingState
+    {
+        Down,
+        Up,
+        Left,
+        Right,
+        Still,
+        Dead
+    }
+}
