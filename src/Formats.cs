@@ -20,4 +20,5 @@ namespace OI2
     public enum DrillerState { Waiting, Drilling, Retract, Crashed, Finished }
     public enum DrillingState { Start, Drilling, Succeeded, Failed }
     public enum DynamitState { Pocket, Set, Exploded }
+    public enum DrawOrderType { Oilfield = 4, Overlay = 50 }
 }

@@ -307,7 +307,7 @@ namespace OI2
 
             for (int a = 0; a < direct.Count; a++)
             {
-                if (direct[a].Type == CallType.Common || direct[a].Type == CallType.Catastrophe)
+                if (direct[a].Type == CallType.Burning || direct[a].Type == CallType.Catastrophe)
                 {
                     result.Add(direct[a]);
                 }
@@ -325,7 +325,7 @@ namespace OI2
 
             for (int a = 0; a < direct.Count; a++)
             {
-                if (direct[a].Type != CallType.Common && direct[a].Type != CallType.Catastrophe && direct[a].Type != CallType.Court && direct[a].Type != CallType.DryOut && direct[a].Type != CallType.Receiving)
+                if (direct[a].Type != CallType.Burning && direct[a].Type != CallType.Catastrophe && direct[a].Type != CallType.Court && direct[a].Type != CallType.DryOut && direct[a].Type != CallType.Receiving)
                 {
                     muck.Add(direct[a]);
                 }
@@ -351,7 +351,7 @@ namespace OI2
                 stripmove = 0;
                 strmessage = direct[0].Message;
 
-                if (direct[0].Contract != null && direct[0].Contract.State == ContractState.Setup)
+                if (direct[0].Contract != null && direct[0].Contract.State == DeliveryContractState.Available)
                 {
                     contracts.Add(direct[0].Contract);
                 }
@@ -382,7 +382,7 @@ namespace OI2
             // Priority messages
             foreach (TelephoneCall call in direct)
             {
-                if (call.Type == CallType.Common || call.Type == CallType.Catastrophe || call.Type == CallType.DryOut || call.Type == CallType.Penalty ||
+                if (call.Type == CallType.Burning || call.Type == CallType.Catastrophe || call.Type == CallType.DryOut || call.Type == CallType.Penalty ||
                     call.Type == CallType.Receiving || call.Type == CallType.TedFail || call.Type == CallType.TedSuccess || call.Type == CallType.PriceAttack || call.Type == CallType.DemandAttack)
                 {
                     newlist.Add(call);
@@ -421,7 +421,7 @@ namespace OI2
             {
                 for (int a = 0; a < direct.Count; a++)
                 {
-                    if ((direct[a].Type == CallType.Common || direct[a].Type == CallType.Catastrophe || direct[a].Type == CallType.Court || direct[a].Type == CallType.DryOut))
+                    if ((direct[a].Type == CallType.Burning || direct[a].Type == CallType.Catastrophe || direct[a].Type == CallType.Court || direct[a].Type == CallType.DryOut))
                     {
                         return true;
                     }

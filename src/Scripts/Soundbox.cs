@@ -103,6 +103,11 @@ namespace OI2
             return new Sound(tag, sounds[tag]);
         }
 
+        public static void Play(String name)
+        {
+            Play(name, 1.0f, 0, 0);
+        }
+
         public static void Play(String name, float volume, float pitch, float pan)
         {
             if (enabled == true)

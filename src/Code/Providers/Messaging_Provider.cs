@@ -526,7 +526,7 @@ namespace OI2
                 // Backgroundbox
                 batch.Draw(gfxbox1, new Vector2(351, 263), Color.White);
                 // Icons Right and Left
-                if (player != null && iconright == IconRight.Default) batch.Draw(player.gfxcompany, new Vector2(807, 298), Color.White);
+                if (player != null && iconright == IconRight.Company) batch.Draw(player.gfxcompany, new Vector2(807, 298), Color.White);
                 else batch.Draw(gfxicons1, new Vector2(807, 298), new Rectangle(((int)iconright - 1) * 87, 0, 87, 87), Color.White);
                 batch.Draw(gfxicons2, new Vector2(386, 298), new Rectangle((int)iconleft * 87, 0, 87, 87), Color.White);
                 // Text
@@ -550,7 +550,7 @@ namespace OI2
                 // Backgroundbox
                 batch.Draw(gfxbox2, new Vector2(351, 243), Color.White);
                 // Icons Right and Left
-                if (player != null && iconright == IconRight.Default) batch.Draw(player.gfxcompany, new Vector2(807, 283), Color.White);
+                if (player != null && iconright == IconRight.Company) batch.Draw(player.gfxcompany, new Vector2(807, 283), Color.White);
                 else batch.Draw(gfxicons1, new Vector2(807, 283), new Rectangle(((int)iconright - 1) * 87, 0, 87, 87), Color.White);
                 batch.Draw(gfxicons2, new Vector2(386, 283), new Rectangle((int)iconleft * 87, 0, 87, 87), Color.White);
                 // Text
@@ -584,7 +584,7 @@ namespace OI2
                 // Backgroundbox
                 batch.Draw(gfxbox3, new Vector2(351, 213), Color.White);
                 // Icons Right and Left
-                if (player != null && iconright == IconRight.Default) batch.Draw(player.gfxcompany, new Vector2(807, 253), Color.White);
+                if (player != null && iconright == IconRight.Company) batch.Draw(player.gfxcompany, new Vector2(807, 253), Color.White);
                 else batch.Draw(gfxicons1, new Vector2(807, 253), new Rectangle(((int)iconright - 1) * 87, 0, 87, 87), Color.White);
                 batch.Draw(gfxicons2, new Vector2(386, 253), new Rectangle((int)iconleft * 87, 0, 87, 87), Color.White);
                 // Text
@@ -628,7 +628,7 @@ namespace OI2
                 // Backgroundbox
                 batch.Draw(gfxbox4, new Vector2(356, 192), Color.White);
                 // Icons Right and Left
-                if (player != null && iconright == IconRight.Default) batch.Draw(player.gfxcompany, new Vector2(806, 222), Color.White);
+                if (player != null && iconright == IconRight.Company) batch.Draw(player.gfxcompany, new Vector2(806, 222), Color.White);
                 else batch.Draw(gfxicons1, new Vector2(806, 222), new Rectangle(((int)iconright - 1) * 87, 0, 87, 87), Color.White);
                 batch.Draw(gfxicons2, new Vector2(386, 222), new Rectangle((int)iconleft * 87, 0, 87, 87), Color.White);
                 // Text

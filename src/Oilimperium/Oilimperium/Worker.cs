@@ -268,7 +268,7 @@ namespace OI2
             {
                 foreach (Dynamite dynamite in dynamites)
                 {
-                    if (dynamite.State == DynamiteState.Stuffy)
+                    if (dynamite.State == DynamitState.Pocket)
                     {
                         dynamite.SetDynamite(tower);
                         tower.AddDynamite();

@@ -1016,7 +1016,7 @@ namespace OI2
         {
             foreach (Contract c in contracts)
             {
-                if (c.State == DeliveryContractState.Offered && c.ShowTime.X == day && c.ShowTime.Y == year * 12 + month)
+                if (c.State == DeliveryContractState.Available && c.ShowTime.X == day && c.ShowTime.Y == year * 12 + month)
                 {
                     telephone.MakeDirectPhoneCall(new TelephoneCall(CallType.Contract, c.Continent, c));
                 }

@@ -246,7 +246,7 @@ namespace OI2
                             {
                                 OI2.Blender.DoubleBlend(
                                     DoubleBlendingType.Brightness,
-                                    this.ShowMissionSetup);
+                                    this.ShowMissionSetup, null, 0.025f);
                             }
                             else
                             {
@@ -392,7 +392,7 @@ namespace OI2
             #region Wechseln des ControllerTyps
             if (this.players[this.cselection[p]] == null)
             {
-                if (this.cpus[this.cselection[p]] != Intelligence.Expert)
+                if (this.cpus[this.cselection[p]] != Intelligence.Master)
                 {
                     this.cpus[this.cselection[p]]++;
                 }

@@ -4,6 +4,7 @@ namespace OI2
     {
         Company ,
         TalreRen ,
-        Diskette   
+        Diskette ,
+        RetroLine
     }
 }
