@@ -271,7 +271,6 @@ namespace OI2
             driller.Visible = false;
             if(state == DrillingState.Succeeded) {
                 int days = (int) MathHelper.Clamp(drilltime / 60f, 10, 45) / 5;
-                for(int i = 0; i < days; i++) player.AddDay();
                 callback.Invoke(true, days);
             } else {
                 player.AddDay();

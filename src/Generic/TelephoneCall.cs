@@ -66,7 +66,7 @@ namespace OI2 {
         }
 
         public int PercentualDelivery() {
-            if (bdamage < 50) {
+            if (bdamage < 0.5f) {
                 float producing = 1 - bdamage;
                 return (int)(producing * 100);
             } else return 0;

@@ -152,7 +152,7 @@ namespace OI2
                         }
 
                         batch.Draw(gfxcpumove, new Microsoft.Xna.Framework.Vector2(140f, 86f), null, Microsoft.Xna.Framework.Color.White, 0f, Microsoft.Xna.Framework.Vector2.Zero, Microsoft.Xna.Framework.Vector2.One, SpriteEffects.None, 0f);
-                        batch.Draw(cpus[ccpu].gfxcompany, new Microsoft.Xna.Framework.Vector2(173f, 118f), null, Microsoft.Xna.Framework.Color.White, 0f, Microsoft.Xna.Framework.Vector2.Zero, Microsoft.Xna.Framework.Vector2.One, SpriteEffects.None, 0f);
+                        batch.Draw(acpus[ccpu].gfxcompany, new Microsoft.Xna.Framework.Vector2(173f, 118f), null, Microsoft.Xna.Framework.Color.White, 0f, Microsoft.Xna.Framework.Vector2.Zero, Microsoft.Xna.Framework.Vector2.One, SpriteEffects.None, 0f);
                         batch.Draw(gfxprogress, new Microsoft.Xna.Framework.Vector2(543f, 207f), null, new Microsoft.Xna.Framework.Color(0.0f, 0.8f, 0.0f, 0.4f), 0f, Microsoft.Xna.Framework.Vector2.Zero, new Microsoft.Xna.Framework.Vector2(52f, ((float)progress * -1.0f)), SpriteEffects.FlipHorizontally, 0f);
                     }
                     else

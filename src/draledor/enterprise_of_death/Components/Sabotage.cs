@@ -646,6 +646,7 @@ namespace OI2
 			hselection1                 = 0;
 			hselection2                 = 0;
 			cselection                  = 0;
+			duration                    = 1;
 			Show ();
 		}
 		

@@ -1,0 +1,15 @@
+using Xunit;
+
+namespace OilMagnate.Tests
+{
+    public class StartTests
+    {
+        [Fact]
+        public void IntroRunsToTheTitleAndStartOpensThePlayerSetup()
+        {
+            Host.Run(() => { });
+            Assert.True(Host.TitleReached);
+            Assert.True(Host.PlayerSetupAfterStart);
+        }
+    }
+}
