@@ -447,6 +447,7 @@ namespace OI2
             Enabled = true;
             Visible = true;
 
+            wait = false;
             cselection = 0;
             scapital = 5000000;
 

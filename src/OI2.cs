@@ -101,8 +101,8 @@ namespace OI2
             myears = 3;
             mcapital = 60000000;
             mshare = 80;
-            monthend = new Monthend();
-            goals = new Goals();
+            if (monthend == null) monthend = new Monthend();
+            if (goals == null) goals = new Goals();
             
             //super
             base.Initialize();
@@ -361,6 +361,8 @@ namespace OI2
             OI2.Year = 0;
             cplayer = 0;
             cmission = mission;
+            if (monthend == null) monthend = new Monthend();
+            if (goals == null) goals = new Goals();
             Economy.GenerateWorldEvents();
         }
 

@@ -3,9 +3,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 namespace OI2 {
-public class Goals { public void Show(Player p, GoalsType t){} public void ShowDebug(){} public void HideDebug(){} }
 public class DevLine { public bool Show {get;set;} public void SetMarketDevelopment(){} public void SetCashDevelopment(){} public void SetInvestmentDevelopment(){} }
-public class VideoEngine { public void Play(Callback c){ c(); } }
 public class RoundLine { public RoundLine(float a,float b,float c,float d){} }
 public class RoundLineManager { public void Init(GraphicsDevice g, ContentManager c){} public void Draw(List<RoundLine> l, float r, Color c, Matrix m, float t, string s){} }
 }
