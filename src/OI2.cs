@@ -101,8 +101,8 @@ namespace OI2
             myears = 3;
             mcapital = 60000000;
             mshare = 80;
-            if (monthend == null) monthend = new Monthend();
-            if (goals == null) goals = new Goals();
+            monthend = new Monthend();
+            goals = new Goals();
             
             //super
             base.Initialize();
