@@ -75,6 +75,7 @@ namespace OilMagnate.Tests
             typeof(TheGame).GetField("game", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, Game);
             Game.IsFixedTimeStep = false;
             Game.InactiveSleepTime = TimeSpan.Zero;
+            ((GraphicsDeviceManager)Game.Services.GetService(typeof(IGraphicsDeviceManager))).SynchronizeWithVerticalRetrace = false;
             Game.RunOneFrame();
             platform = typeof(Microsoft.Xna.Framework.Game).GetField("Platform", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Game);
             pump = platform.GetType().GetMethod("SdlRunLoop", BindingFlags.NonPublic | BindingFlags.Instance);
@@ -92,6 +93,29 @@ namespace OilMagnate.Tests
             Press(Buttons.Start);
             Until(() => TheGame.PlayerSetup.Enabled && !global::OI2.Blender.Blending, 600);
             PlayerSetupAfterStart = !intro.Visible && TheGame.PlayerSetup.Visible;
+        }
+
+        // a new game as the program's debug start makes it (OI2.CreateDebugGame): pad one's human (ALL AMERICAN OIL)
+        // against three CPUs, in the office of its first month; whatever ran before is taken down the way the office
+        // leaves a game for the player setup (focus off, Player.Deconstruct)
+        public static global::OI2.Player NewGame()
+        {
+            Until(() => !global::OI2.Blender.Blending, 600);
+            foreach (IGameComponent c in Game.Components)
+            {
+                if (c is DrawableGameComponent d && !(c is global::OI2.Blender))
+                {
+                    d.Enabled = false;
+                    d.Visible = false;
+                }
+            }
+            TheGame.RevokePlayerFocus();
+            global::OI2.Player.Deconstruct();
+            Game.CreateDebugGame();
+            global::OI2.Player player = TheGame.Players[0];
+            Until(() => player.Focus == player.Office && player.Office.Enabled, 600);
+            Frames(70);
+            return player;
         }
 
         // one frame of the game's own loop: SDL's events, then update and draw

@@ -1,0 +1,85 @@
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Audio;
+using Microsoft.Xna.Framework.Graphics;
+using Xunit;
+using TheGame = global::OI2.OI2;
+
+namespace OilMagnate.Tests
+{
+    public class ContentTests
+    {
+        private static string Sources()
+        {
+            string dir = System.AppContext.BaseDirectory;
+            while (!Directory.Exists(Path.Combine(dir, "src")))
+            {
+                dir = Path.GetDirectoryName(dir);
+            }
+            return Path.Combine(dir, "src");
+        }
+
+        [Fact]
+        public void EveryAssetTheCodeNamesLoadsThroughTheGamesContentManager()
+        {
+            string[] code = Directory.GetFiles(Sources(), "*.cs", SearchOption.AllDirectories).Select(File.ReadAllText).ToArray();
+            string[] textures = code.SelectMany(c => Regex.Matches(c, "Load<Texture2D>\\(\\s*\"([^\"]+)\"\\s*\\)").Select(m => m.Groups[1].Value))
+                .Concat(Enumerable.Range(0, 9).Select(i => "images/worldmap/continents/continent_" + i)).Distinct().ToArray();
+            string[] sounds = code.SelectMany(c => Regex.Matches(c, "AddSound\\(\"[^\"]+\", @\"([^\"]+)\"").Select(m => m.Groups[1].Value)).Distinct().ToArray();
+            string[] fonts = code.SelectMany(c => Regex.Matches(c, "Load<SpriteFont>\\(\\s*\"([^\"]+)\"").Select(m => m.Groups[1].Value)).Distinct().ToArray();
+            Assert.True(textures.Length > 150 && sounds.Length == 35 && fonts.Length == 8);
+
+            Host.Run(() =>
+            {
+                foreach (string name in textures)
+                {
+                    Assert.NotNull(Host.Game.Content.Load<Texture2D>(name));
+                }
+                foreach (string name in sounds)
+                {
+                    Assert.NotNull(Host.Game.Content.Load<SoundEffect>(name));
+                }
+                foreach (string name in fonts)
+                {
+                    SpriteFont font = Host.Game.Content.Load<SpriteFont>(name);
+                    font.MeasureString("$ 1'234 (50 %) #3 + . : - / ABCXYZ 0123456789 !");
+                }
+                Effect effect = Host.Game.Content.Load<Effect>("effects\\BlendingEffects");
+                Assert.NotNull(effect.Parameters["Intensity"]);
+                Assert.NotNull(effect.Parameters["Saturation"]);
+                Assert.NotNull(effect.Parameters["Brightness"]);
+            });
+        }
+
+        [Fact]
+        public void AFadeDarkensTheDrawnFrameThroughTheBlendingEffect()
+        {
+            Host.Run(() =>
+            {
+                Host.NewGame();
+                int bright = Brightness();
+                TheGame.Blender.DoubleBlend(global::OI2.DoubleBlendingType.Brightness, null, null, 0.025f);
+                Host.Frames(30);
+                int dim = Brightness();
+                Host.Until(() => TheGame.Blender.Brightness < 0.05f, 100);
+                int dark = Brightness();
+                Host.Until(() => !global::OI2.Blender.Blending, 100);
+                Assert.True(bright > 0);
+                Assert.InRange(dim, 1, bright - 1);
+                Assert.Equal(0, dark);
+            });
+        }
+
+        // the sum of all colour in the frame the game draws next
+        private static int Brightness()
+        {
+            Host.Frames(1);
+            GraphicsDevice device = Host.Game.GraphicsDevice;
+            Color[] pixels = new Color[device.PresentationParameters.BackBufferWidth * device.PresentationParameters.BackBufferHeight];
+            device.GetBackBufferData(pixels);
+            return pixels.Sum(p => p.R + p.G + p.B);
+        }
+    }
+}
