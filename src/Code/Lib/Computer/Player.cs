@@ -264,6 +264,7 @@ namespace OI2
 
             if (telephone.AreImportantMessagesAvailable)
             {
+                ExecuteAttacks();
                 telephone.ShowImportantCalls(OI2.GoNextPlayer);
             }
             else
