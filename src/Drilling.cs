@@ -273,8 +273,6 @@ namespace OI2
                 int days = (int) MathHelper.Clamp(drilltime / 60f, 10, 45) / 5;
                 callback.Invoke(true, days);
             } else {
-                player.AddDay();
-                player.AddDay();
                 callback.Invoke(false, 2);
             }
         }
