@@ -1138,8 +1138,7 @@ namespace OI2
                 }
                 else
                 {
-                    duration = GetContractDuration((ContinentType)i);
-                    if (duration > 0)
+                    if (GetContractDuration((ContinentType)i) > 0)
                     {
                         if (discovered)
                         {
@@ -1148,6 +1147,7 @@ namespace OI2
                         else
                         {
                             discovered = true;
+                            duration = GetContractDuration((ContinentType)i);
                         }
                     }
                 }
