@@ -1031,7 +1031,7 @@ namespace OI2
             for (int i = 0; i < amount; i++)
             {
                 // random values for time constraints
-                int showday = Tools.RandomBetween(1, 26);
+                int showday = Tools.RandomBetween(2, 26);
                 int validmonth = Tools.RandomBetween(1, 13);           // +1 in year are included into end-parameter
 
                 // random values for delivery contract
