@@ -421,7 +421,7 @@ namespace OI2
             {
                 for (int a = 0; a < direct.Count; a++)
                 {
-                    if ((direct[a].Type == CallType.Burning || direct[a].Type == CallType.Catastrophe || direct[a].Type == CallType.Court || direct[a].Type == CallType.DryOut))
+                    if ((direct[a].Type == CallType.Burning || direct[a].Type == CallType.Catastrophe || direct[a].Type == CallType.Court || direct[a].Type == CallType.DryOut || direct[a].Type == CallType.Receiving))
                     {
                         return true;
                     }
