@@ -1032,7 +1032,7 @@ namespace OI2
             for (int i = 0; i < amount; i++)
             {
                 // random values for time constraints
-                int showday = Tools.RandomBetween(1, 26);
+                int showday = Tools.RandomBetween(2, 26);
                 int validmonth = Tools.RandomBetween(1, 13);           // +1 in year are included into end-parameter
 
                 // random values for delivery contract
@@ -1139,8 +1139,7 @@ namespace OI2
                 }
                 else
                 {
-                    duration = GetContractDuration((ContinentType)i);
-                    if (duration > 0)
+                    if (GetContractDuration((ContinentType)i) > 0)
                     {
                         if (discovered)
                         {
@@ -1149,6 +1148,7 @@ namespace OI2
                         else
                         {
                             discovered = true;
+                            duration = GetContractDuration((ContinentType)i);
                         }
                     }
                 }
