@@ -511,7 +511,7 @@ namespace OI2
             }
             else
             {
-                callback(2, MathHelper.Clamp((float)Tools.RandomBetween(90, 105), 90, 100) / 100);
+                callback(2, 1 - MathHelper.Clamp((float)Tools.RandomBetween(90, 105), 90, 100) / 100);
             }
         }
 
