@@ -408,7 +408,7 @@ namespace OI2
 
                 float f = MathHelper.Clamp(Tools.RandomBetween(0.65f, 1.1f), 0, 1);
 
-                if (f < damage)
+                if (f > damage)
                 {
                     damage = f;
                 }
