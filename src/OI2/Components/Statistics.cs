@@ -56,7 +56,7 @@ namespace OI2
                 break;
             }
 
-            batch.DrawString(Fonts.GetFont(22), MissionSetup.MissionString,new Vector2(156, 610), Color.White);
+            batch.DrawString(Fonts.GetFont(22), MissionSetup.MissionString ?? "",new Vector2(156, 610), Color.White);
 
             batch.Draw(player.gfxcompany, new Vector2(166, 138), null, Color.White, 0, Vector2.Zero, Vector2.One, SpriteEffects.None, 0);
 
