@@ -370,14 +370,15 @@ namespace OI2
         {
             //counting
             OI2.Round += 1;
-            if(OI2.Round > 0 && OI2.Round % 12 == 0)
-            {
-                NewYear();
-            }
 
             //game events
             Player.UpdateGovernmentOilfields();
             Player.Newspaper.UpdateNewspaper();
+
+            if(OI2.Round > 0 && OI2.Round % 12 == 0)
+            {
+                NewYear();
+            }
         }
 
         public static void NewYear()
