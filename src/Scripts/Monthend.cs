@@ -675,7 +675,7 @@ namespace OI2
         {
             base.Enabled = false;
             base.Visible = false;
-            OI2.CurrentPlayer.Office.ShowWonScreen();
+            OI2.BestPlayer.Office.ShowWonScreen();
         }
 
         private void ShowTimeMissionGoalLost()
