@@ -63,18 +63,15 @@ namespace OI2
         /// <param name="time">GameTime</param>
         public override void Draw(GameTime time)
         {
-            if (manager != null)
-            {
-                Matrix matrix = Matrix.CreateScale(1 / 640f, 1 / 360f, 1f);
+            Matrix matrix = Matrix.CreateScale(1 / 640f, 1 / 360f, 1f);
 
-                foreach (List<RoundLine> sline in slines)
-                {
-                    manager.Draw(sline, 2f, new Color(0.4f, 0.4f, 0.4f, 0.3f), matrix, 0, "Standard");
-                }
-                for (int i = 0; i < lines.Count; i++)
-                {
-                    manager.Draw(lines[i], 2f, colors[i], matrix, 0, "Standard");
-                }
+            foreach (List<RoundLine> sline in slines)
+            {
+                manager.Draw(sline, 2f, new Color(0.4f, 0.4f, 0.4f, 0.3f), matrix, 0, "Standard");
+            }
+            for (int i = 0; i < lines.Count; i++)
+            {
+                manager.Draw(lines[i], 2f, colors[i], matrix, 0, "Standard");
             }
 
             base.Draw(time);
@@ -85,7 +82,7 @@ namespace OI2
         /// </summary>
         public void SetMarketDevelopment()
         {
-            List<Player> players = GetPlayers();
+            List<Player> players = OI2.Players;
             List<IList<float>> values = new List<IList<float>>();
             foreach (Player p in players)
             {
@@ -99,7 +96,7 @@ namespace OI2
         /// </summary>
         public void SetCashDevelopment()
         {
-            List<Player> players = GetPlayers();
+            List<Player> players = OI2.Players;
             List<IList<float>> values = new List<IList<float>>();
             foreach (Player p in players)
             {
@@ -113,7 +110,7 @@ namespace OI2
         /// </summary>
         public void SetInvestmentDevelopment()
         {
-            List<Player> players = GetPlayers();
+            List<Player> players = OI2.Players;
             List<IList<float>> values = new List<IList<float>>();
             foreach (Player p in players)
             {
@@ -122,26 +119,10 @@ namespace OI2
             SetDevelopment(players, values);
         }
 
-        private static List<Player> GetPlayers()
-        {
-            List<Player> players = new List<Player>();
-            if (OI2.Players != null)
-            {
-                foreach (Player p in OI2.Players)
-                {
-                    if (p != null) players.Add(p);
-                }
-            }
-            return players;
-        }
-
         private static IList<float> ToFloat(List<int> history)
         {
             List<float> result = new List<float>();
-            if (history != null)
-            {
-                foreach (int v in history) result.Add(v);
-            }
+            foreach (int v in history) result.Add(v);
             return result;
         }
 
@@ -163,7 +144,6 @@ namespace OI2
             for (int i = 0; i < values.Count; i++)
             {
                 IList<float> history = values[i];
-                if (history == null) continue;
                 int start = Math.Max(0, history.Count - Months);
                 months = Math.Max(months, history.Count - start);
                 for (int j = start; j < history.Count; j++)
@@ -179,7 +159,7 @@ namespace OI2
             for (int i = 0; i < values.Count; i++)
             {
                 IList<float> history = values[i];
-                if (history == null || history.Count == 0) continue;
+                if (history.Count == 0) continue;
 
                 int start = Math.Max(0, history.Count - Months);
                 int first = months - (history.Count - start);
