@@ -62,7 +62,7 @@ namespace OI2
         /// </summary>
         public void Draw(List<RoundLine> lines, float radius, Color color, Matrix viewProjection, float time, string technique)
         {
-            if (device == null || effect == null || lines == null || lines.Count == 0)
+            if (lines.Count == 0)
                 return;
 
             int needed = lines.Count * VerticesPerLine;
@@ -72,11 +72,8 @@ namespace OI2
             int count = 0;
             foreach (RoundLine line in lines)
             {
-                if (line != null)
-                    count = AddLine(line, radius, color, count);
+                count = AddLine(line, radius, color, count);
             }
-            if (count == 0)
-                return;
 
             BlendState oldblend = device.BlendState;
             DepthStencilState olddepth = device.DepthStencilState;
