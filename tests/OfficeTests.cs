@@ -269,23 +269,7 @@ namespace OilMagnate.Tests
         [Fact]
         public void MonthEndComesAfterEachHumanThenPlaysTheCpusAndALeadsToTheNextMonth() => Host.Run(() =>
         {
-            // pad one plays TransOil, pad two Explora
-            ToPlayerSetup();
-            Cursor(1, 2, false);
-            for (int i = 0; i < 4 && Slot(2) != "Two"; i++)
-            {
-                SetupPress(Buttons.A, 1);
-            }
-            Host.Press(Buttons.Start, 0);
-            Host.Until(() => TheGame.MissionSetup.Enabled && !Blender.Blending, 300);
-            Host.Press(Buttons.Start, 1);
-            Host.Stick(0, -1, 3, 1);
-            Host.Press(Buttons.A, 1);
-            Player one = TheGame.Players[0], two = TheGame.Players[1];
-            Host.Until(() => InOffice(one), 300);
-            Assert.Equal(PlayerIndex.Two, two.Index);
-            Host.Frames(65);
-
+            TwoHumans(out Player one, out Player two);
             FinishByCalendar(one, 0);
             Host.Until(() => InOffice(two), 300);
             Assert.Same(two, TheGame.CurrentPlayer);
@@ -305,6 +289,28 @@ namespace OilMagnate.Tests
             Assert.Same(one, TheGame.CurrentPlayer);
             Assert.Equal(new[] { 2, 1, 1 }, new[] { one.Month, one.Day, TheGame.Round });
             Assert.False(two.Office.Visible);
+        });
+
+        [Fact]
+        public void AReachedMissionShowsTheWonScreenToTheBestHumanNotTheFirst() => Host.Run(() =>
+        {
+            TwoHumans(out Player one, out Player two);
+            FinishByCalendar(one, 0);
+            Host.Until(() => InOffice(two), 300);
+            Host.Frames(65);
+
+            // the mission's years have passed, and the second human is the richest
+            TheGame.Year = TheGame.MissionYears;
+            two.SetCash(500000000);
+            FinishByCalendar(two, 1);
+            ToMonthend(two);
+            Monthend m = TheGame.Monthend;
+            Host.Until(() => (int)Host.Field(m, "twait") == 0 && !(bool)Host.Field(m, "locked1"), 3000);
+            Host.Press(Buttons.A);
+            Host.Until(() => TheGame.Goals.Enabled && !Blender.Blending, 300);
+            Assert.Same(two, Host.Field(TheGame.Goals, "player"));
+            Assert.Equal(global::OI2.GoalsType.Won, (global::OI2.GoalsType)Host.Field(TheGame.Goals, "type"));
+            Assert.Same(TheGame.Goals, two.Focus);
         });
 
         [Fact]
@@ -398,6 +404,28 @@ namespace OilMagnate.Tests
             Host.Press(Buttons.Start);
             Host.Until(() => TheGame.MissionSetup.Enabled && !Blender.Blending, 300);
             return TheGame.MissionSetup;
+        }
+
+        // a game of two humans through the setups: pad one plays TransOil, pad two Explora
+        private static void TwoHumans(out Player one, out Player two)
+        {
+            ToPlayerSetup();
+            Cursor(1, 2, false);
+            for (int i = 0; i < 4 && Slot(2) != "Two"; i++)
+            {
+                SetupPress(Buttons.A, 1);
+            }
+            Host.Press(Buttons.Start, 0);
+            Host.Until(() => TheGame.MissionSetup.Enabled && !Blender.Blending, 300);
+            Host.Press(Buttons.Start, 1);
+            Host.Stick(0, -1, 3, 1);
+            Host.Press(Buttons.A, 1);
+            Player first = TheGame.Players[0];
+            one = first;
+            two = TheGame.Players[1];
+            Host.Until(() => InOffice(first), 300);
+            Assert.Equal(PlayerIndex.Two, two.Index);
+            Host.Frames(65);
         }
 
         private static T Setup<T>(string name) => (T)Host.Field(TheGame.PlayerSetup, name);
