@@ -23,11 +23,11 @@ namespace OilMagnate.Tests
         }
 
         // the month end screen counts its coins, then A closes it
-        private static void PassMonthend()
+        private static void PassMonthend(int pad = 0)
         {
             global::OI2.Monthend monthend = TheGame.Monthend;
             Host.Until(() => monthend.Enabled && (int)Host.Field(monthend, "twait") == 0 && !global::OI2.Blender.Blending, 3000);
-            Host.Press(Buttons.A);
+            Host.Press(Buttons.A, pad);
         }
 
         // A on a message once its wait is over
@@ -71,16 +71,22 @@ namespace OilMagnate.Tests
                             human.SetCash(500000000);
                         }
                         FinishMonthAtTheCalendar(human);
-                        PassMonthend();
                         if (m < 12)
                         {
+                            PassMonthend();
                             Host.Until(() => human.Month == m + 1 && human.Focus == human.Office && human.Office.Enabled, 600);
                         }
                     }
 
-                    // the result page: won, for the human, who is the best player
+                    // the twelfth month end closes on pad two's A while pad one's A, pressed on it too, is let go during
+                    // the fade: the Controller hands that release on after the fade, and the result page stays for it
+                    Host.Hold(Buttons.A, true);
+                    PassMonthend(1);
+                    Host.Hold(Buttons.A, false);
                     Goals goals = TheGame.Goals;
                     Host.Until(() => goals.Enabled && !global::OI2.Blender.Blending, 600);
+                    Host.Frames(90);
+                    Assert.True(goals.State == global::OI2.GoalsState.Result && !global::OI2.Blender.Blending);
                     Assert.Equal(1, TheGame.Year);
                     Assert.Same(human, TheGame.BestPlayer);
                     Assert.Equal(global::OI2.GoalsType.Won, (global::OI2.GoalsType)Host.Field(goals, "type"));
@@ -101,7 +107,7 @@ namespace OilMagnate.Tests
 
                     // A: the statistics page, the human (ALL AMERICAN OIL, second in the sorted list) marked best
                     Host.Press(Buttons.A);
-                    Host.Until(() => goals.State == global::OI2.GoalsState.Statistics && !global::OI2.Blender.Blending, 600);
+                    Host.Until(() => goals.State == global::OI2.GoalsState.Statistics && (int)Host.Field(goals, "wait") == 0, 600);
                     Assert.Equal(new[] { false, true, false, false }, (bool[])Host.Field(goals, "isbest"));
                     Assert.True(goals.Visible);
 

@@ -20,6 +20,7 @@ namespace OI2
         private GoalsState state;
 
         private int tlocked;
+        private int wait;
         private bool locked;
         private bool leaving;
         private bool debugview;
@@ -165,6 +166,9 @@ namespace OI2
         {
             // update lock time
             if ((OI2.Time - tlocked) > 8) { Unlock(); }
+
+            // wait hiding tick
+            if (wait > 0) { wait--; }
             base.Update(time);
         }
 
@@ -172,7 +176,7 @@ namespace OI2
 
         public void A_R(Controller controller)
         {
-            if (locked || leaving || Blender.Blending || !Enabled)
+            if (locked || wait > 0 || leaving || Blender.Blending || !Enabled)
             {
                 return;
             }
@@ -326,6 +330,7 @@ namespace OI2
             }
 
             Lock();
+            wait = 60;
             Enabled = true;
             Visible = true;
         }
@@ -341,6 +346,7 @@ namespace OI2
             state = GoalsState.Statistics;
             leaving = false;
             Lock();
+            wait = 60;
         }
 
         private void ShowPlayerSetup()
