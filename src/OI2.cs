@@ -225,6 +225,7 @@ namespace OI2
             {
                 blender.BeginDraw();
             }
+            GraphicsDevice.Clear(Color.Black);
 
             //super
             base.Draw(time);

@@ -72,6 +72,24 @@ namespace OilMagnate.Tests
             });
         }
 
+        [Fact]
+        public void EachFrameStartsBlackSoAHiddenScreenLeavesNothingBehind()
+        {
+            Host.Run(() =>
+            {
+                Host.NewGame();
+                Assert.True(Brightness() > 0);
+                foreach (IGameComponent c in Host.Game.Components)
+                {
+                    if (c is DrawableGameComponent d && !(c is global::OI2.Blender))
+                    {
+                        d.Visible = false;
+                    }
+                }
+                Assert.Equal(0, Brightness());
+            });
+        }
+
         // the sum of all colour in the frame the game draws next
         private static int Brightness()
         {
