@@ -79,13 +79,7 @@ namespace OilMagnate.Tests
             {
                 Host.NewGame();
                 Assert.True(Brightness() > 0);
-                foreach (IGameComponent c in Host.Game.Components)
-                {
-                    if (c is DrawableGameComponent d && !(c is global::OI2.Blender))
-                    {
-                        d.Visible = false;
-                    }
-                }
+                Host.HideScreens();
                 Assert.Equal(0, Brightness());
             });
         }

@@ -101,6 +101,19 @@ namespace OilMagnate.Tests
         public static global::OI2.Player NewGame()
         {
             Until(() => !global::OI2.Blender.Blending, 600);
+            HideScreens();
+            TheGame.RevokePlayerFocus();
+            global::OI2.Player.Deconstruct();
+            Game.CreateDebugGame();
+            global::OI2.Player player = TheGame.Players[0];
+            Until(() => player.Focus == player.Office && player.Office.Enabled, 600);
+            Frames(70);
+            return player;
+        }
+
+        // takes every screen off: all drawn components but the Blender stop updating and drawing
+        public static void HideScreens()
+        {
             foreach (IGameComponent c in Game.Components)
             {
                 if (c is DrawableGameComponent d && !(c is global::OI2.Blender))
@@ -109,13 +122,6 @@ namespace OilMagnate.Tests
                     d.Visible = false;
                 }
             }
-            TheGame.RevokePlayerFocus();
-            global::OI2.Player.Deconstruct();
-            Game.CreateDebugGame();
-            global::OI2.Player player = TheGame.Players[0];
-            Until(() => player.Focus == player.Office && player.Office.Enabled, 600);
-            Frames(70);
-            return player;
         }
 
         // one frame of the game's own loop: SDL's events, then update and draw

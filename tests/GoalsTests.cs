@@ -87,6 +87,8 @@ namespace OilMagnate.Tests
                     Host.Until(() => goals.Enabled && !global::OI2.Blender.Blending, 600);
                     Host.Frames(90);
                     Assert.True(goals.State == global::OI2.GoalsState.Result && !global::OI2.Blender.Blending);
+
+                    // the result page: won, for the human, who is the best player
                     Assert.Equal(1, TheGame.Year);
                     Assert.Same(human, TheGame.BestPlayer);
                     Assert.Equal(global::OI2.GoalsType.Won, (global::OI2.GoalsType)Host.Field(goals, "type"));
