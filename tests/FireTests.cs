@@ -199,7 +199,8 @@ namespace OilMagnate.Tests
                 Assert.Equal(new[] { "EXTINGUISH", "FAILED" }, new[] { Msg(1), Msg(2) });
                 Assert.False(field.IsBurning);
                 Assert.False(field.Drilled);
-                // 0.9 to 1, less the two days the result adds, in each of which the field regenerates by 1/180
+                // 0.9 to 1, less the two days the result adds, in each of which the field regenerates by 1/180,
+                // and a float's rounding (in single precision the worst case lands on the bound itself)
                 Assert.InRange(field.Damage, 0.9f - 2 / 180f - 1e-6f, 1f);
                 Host.Press(Buttons.A);
                 Host.Until(() => !Blender.Blending && p.Focus == p.Briefcase, 600);
