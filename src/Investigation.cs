@@ -174,6 +174,7 @@ namespace OI2
         public void B_R(Controller controller)
         {
             Hide();
+            callback();
         }
 
         public void JoyLeft(Controller controller, ref float x, ref float y) { }
@@ -261,7 +262,6 @@ namespace OI2
             Visible = false;
 
             Soundbox.Play("fade_out", 1.0f, 0, 0);
-            callback();
         }
     }
 }

@@ -57,7 +57,8 @@ namespace Microsoft.Xna.Framework.GamerServices
 
         private static bool trial = true;
 
-        // the answer of the next message boxes: null answers with the focus button; only a test sets it
+        // the answer of the next message boxes, asked while the box is on screen: null answers with the focus button;
+        // only a test sets it
         internal static Func<string[], int?> Answer;
 
         // switches to the full version: only a test's own call does this
@@ -79,10 +80,10 @@ namespace Microsoft.Xna.Framework.GamerServices
             Console.WriteLine("[" + title + "] " + text + " {" + string.Join(" | ", list) + "}");
             MessageBoxResult result = new MessageBoxResult();
             result.AsyncState = state;
-            result.Answer = Answer != null ? Answer(list.ToArray()) : focusButton;
             IsVisible = true;
             try
             {
+                result.Answer = Answer != null ? Answer(list.ToArray()) : focusButton;
                 if (callback != null)
                 {
                     callback(result);

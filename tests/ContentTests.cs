@@ -1,6 +1,8 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
+using System.Threading;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Graphics;
@@ -69,6 +71,41 @@ namespace OilMagnate.Tests
                 Assert.True(bright > 0);
                 Assert.InRange(dim, 1, bright - 1);
                 Assert.Equal(0, dark);
+            });
+        }
+
+        [Fact]
+        public void ASaturationFadeDrainsTheColourForItsOutCallbackAndRestoresItForItsIn()
+        {
+            Host.Run(() =>
+            {
+                Host.NewGame();
+                global::OI2.Blender blender = TheGame.Blender;
+                List<float> saturation = new List<float>();
+                blender.DoubleBlend(global::OI2.DoubleBlendingType.Saturation, () => saturation.Add(blender.Saturation), () => saturation.Add(blender.Saturation), 0.025f);
+                Host.Until(() => !global::OI2.Blender.Blending, 200);
+                Assert.Equal(new[] { 0f, 1f }, saturation);
+                Assert.Equal(1f, blender.Brightness);
+            });
+        }
+
+        [Fact]
+        public void ASoundPlayedOnceAfterItLoopedStopsAtItsEnd()
+        {
+            Host.Run(() =>
+            {
+                global::OI2.Sound sound = global::OI2.Soundbox.CreateSound("coin");
+                sound.Play(true, 1f, 0, 0);
+                Thread.Sleep(200);
+                Assert.True(sound.Playing);
+                sound.Stop();
+                sound.Play(false, 1f, 0, 0);
+                for (int i = 0; i < 300 && sound.Playing; i++)
+                {
+                    Thread.Sleep(10);
+                }
+                Assert.False(sound.Playing);
+                sound.Remove();
             });
         }
 

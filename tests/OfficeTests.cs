@@ -10,6 +10,8 @@ using TheGame = global::OI2.OI2;
 using Blender = global::OI2.Blender;
 using Intelligence = global::OI2.Intelligence;
 using Messaging = global::OI2.Messaging;
+using MessagingOptionX = global::OI2.MessagingOptionX;
+using MessagingX = global::OI2.MessagingX;
 using Mission = global::OI2.Mission;
 using MissionSetup = global::OI2.MissionSetup;
 using Monthend = global::OI2.Monthend;
@@ -168,6 +170,24 @@ namespace OilMagnate.Tests
             {
                 Guide.SetFullVersion(false);
             }
+        });
+
+        [Fact]
+        public void AnOptionBoxAskedForWhileTheSignInBoxIsOnScreenLeavesTheSignInItsOwnOptions() => Host.Run(() =>
+        {
+            List<string> ran = new List<string>();
+            List<MessagingOptionX> signin = new List<MessagingOptionX> { new MessagingOptionX("Sign-In", () => ran.Add("sign-in")), new MessagingOptionX("Cancel", null) };
+            List<MessagingOptionX> other = new List<MessagingOptionX> { new MessagingOptionX("Continue", () => ran.Add("continue")) };
+            Guide.Answer = b => { if (b[0] == "Sign-In") MessagingX.Show(MessageBoxIcon.None, "ANOTHER", other, null); return 0; };
+            try
+            {
+                MessagingX.Show(MessageBoxIcon.None, "SIGN IN", signin, null);
+            }
+            finally
+            {
+                Guide.Answer = null;
+            }
+            Assert.Equal(new[] { "sign-in" }, ran);
         });
 
         [Fact]

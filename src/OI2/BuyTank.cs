@@ -253,7 +253,7 @@ namespace OI2
             {
                 if (totalprice <= player.Cash)
                 {
-                    if (totalcapacity < 500000000)
+                    if (player.GetTank(continent.Type).Capacity + totalcapacity < 500000000)
                     {
                         Messaging.ShowDouble(IconLeft.Question, IconRight.Company, "DO YOU WANT TO", "BUY THE TANKS ?", "($ " + Strings.Float2String(totalprice / 1000000.0f) + " MIO)", "BUY", "CANCEL", AskForBuy, player, this);
                     }

@@ -42,10 +42,7 @@ namespace OI2
                     instance.Volume = volume;
                     instance.Pitch = pitch;
                     instance.Pan = pan;
-                    if ((loop == true) && (instance.IsLooped == false))
-                    {
-                        instance.IsLooped = true;
-                    }
+                    instance.IsLooped = loop;
                     instance.Play();
                 }
                 else if (instance.State == SoundState.Paused)

@@ -445,7 +445,7 @@ namespace OI2
             {
                 int l = 0;
                 string input = "";
-                System.IO.StreamReader streamReader = new System.IO.StreamReader(TitleContainer.OpenStream("Content/text/worldmap/oilfields_" + continent + ".csv"));
+                using System.IO.StreamReader streamReader = new System.IO.StreamReader(TitleContainer.OpenStream("Content/text/worldmap/oilfields_" + continent + ".csv"));
                 while ((input = streamReader.ReadLine()) != null)
                 {
                     string[] array = input.Split(new char[]{':'});

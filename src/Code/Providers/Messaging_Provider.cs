@@ -75,6 +75,7 @@ namespace OI2
         private static void Init()
         {
             if (messaging == null) messaging = new Messaging();
+            if (messaging.Enabled) return;
             cselection = 0;
             // Gamepads
             pstate = new GamePadState[4];
@@ -712,6 +713,7 @@ namespace OI2
                             {
                                 cindex = (PlayerIndex)i;
                                 A_R(null);
+                                break;
                             }
                         }
                     }

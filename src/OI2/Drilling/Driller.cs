@@ -195,7 +195,7 @@ namespace OI2
                     {
                         if (m_update == 8)
                         {
-                            if (m_turn > 220)
+                            if (m_turn > 0)
                             {
                                 m_turn -= 220;
                             }

@@ -984,6 +984,7 @@ namespace OI2
 			{
 				if (player.Telephone.AreMessagesAvailable)
 				{
+					isinnerwin = true;
 					player.Telephone.Show(Show);
 				}
 				else

@@ -22,8 +22,9 @@ namespace OI2
         StorageDevice device;
         StorageContainer container;
         XmlSerializer serializer;
+        Gamedata gameData = new Gamedata();
         bool pendent;
-        bool devbusy, conbusy;
+        volatile bool devbusy, conbusy;
 
         public Storage() : base (OI2.Game)
         {
@@ -143,7 +144,7 @@ namespace OI2
 
         public void LoadGameData()
         {
-            Gamedata gameData = new Gamedata();
+            gameData = new Gamedata();
 
             do { } while (devbusy);
 
@@ -156,6 +157,7 @@ namespace OI2
                     if (!container.FileExists("config"))
                     {
                         CloseContainer();
+                        return;
                     }
 
                     try
@@ -193,7 +195,8 @@ namespace OI2
                     try
                     {
                         stream = container.CreateFile("config");
-                        serializer = new XmlSerializer(typeof(OI2));
+                        serializer = new XmlSerializer(typeof(Gamedata));
+                        serializer.Serialize(stream, gameData);
                     }
                     catch
                     {

@@ -81,7 +81,7 @@ namespace OI2
                 switch (dtype)
                 {
                     case DoubleBlendingType.Saturation:
-                        stype = SingleBlendingType.FadeIn;
+                        stype = SingleBlendingType.SaturateOut;
                         Blending = true;
                         Active = true;
                         break;

@@ -51,10 +51,10 @@ namespace OI2
             {
                 if (message != null && !message.Equals(""))
                 {
-                    moptions = options;
-                    mcancel = cancel;
                     if (!Guide.IsVisible)
                     {
+                        moptions = options;
+                        mcancel = cancel;
                         if (message.Length > 255)
                         {
                             message = message.Substring(0, 255);

@@ -1377,7 +1377,7 @@ namespace OI2
                         oilfield = fields[x, y];
                         if (oilfield != null)
                         {
-                            if (oilfield.Owner == this && !oilfield.IsBurning)
+                            if (oilfield.Owner == this && !oilfield.IsBurning && !oilfield.Damaged)
                             {
                                 return true;
                             }

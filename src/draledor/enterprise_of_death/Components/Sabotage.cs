@@ -88,7 +88,7 @@ namespace OI2
 					batch.Draw ( gfxmessage[3], new Vector2 ( 386, 121 ), null, Color.White,
 					             0, Vector2.Zero, 1, SpriteEffects.None, 0 );
 					batch.DrawString ( Fonts.GetFont ( 20 ), strcontinents[cselection],
-					                   new Vector2 ( 626 - Fonts.GetFont ( 18 ).MeasureString ( strcontinents[cselection] ).X / 2, 380 ), Color.White );
+					                   new Vector2 ( 626 - Fonts.GetFont ( 20 ).MeasureString ( strcontinents[cselection] ).X / 2, 380 ), Color.White );
 					break;
 				case SabotageState.Confirmation:
 					batch.Draw ( gfxmessage[4], new Vector2 ( 386, 121 ), null, Color.White,

@@ -686,7 +686,7 @@ namespace OI2
             {
                 int num = 0;
                 string text = "";
-                StreamReader streamReader = new StreamReader(TitleContainer.OpenStream("Content/text/pipeline/level_" + level + ".csv"));
+                using StreamReader streamReader = new StreamReader(TitleContainer.OpenStream("Content/text/pipeline/level_" + level + ".csv"));
                 while ((text = streamReader.ReadLine()) != null)
                 {
                     string[] array = text.Split(new char[]
@@ -745,7 +745,7 @@ namespace OI2
                 int num2 = 0;
                 string text2 = "";
                 this.solution = new Dictionary<int, PipePart>();
-                StreamReader streamReader2 = new StreamReader(TitleContainer.OpenStream("Content/text/pipeline/solution_" + level + ".csv"));
+                using StreamReader streamReader2 = new StreamReader(TitleContainer.OpenStream("Content/text/pipeline/solution_" + level + ".csv"));
                 while ((text2 = streamReader2.ReadLine()) != null)
                 {
                     string[] array2 = text2.Split(new char[]
