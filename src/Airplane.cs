@@ -103,7 +103,7 @@ namespace OI2
 						{
 							if (!this.workerout)
 							{
-								OI2.Blender.DoubleBlend(DoubleBlendingType.Brightness, new Callback(Hide), null, 0.025f);
+								OI2.Blender.DoubleBlend(DoubleBlendingType.Brightness, new Callback(Hide), null, Globals.BLEND_FACTOR_MEDIUM);
 								this.workerout = true;
 							}
 						}
@@ -306,7 +306,7 @@ namespace OI2
 
 		private void BlendToOffice()
 		{
-			OI2.Blender.DoubleBlend(DoubleBlendingType.Brightness, new Callback(HideResult), null, 0.025f);
+			OI2.Blender.DoubleBlend(DoubleBlendingType.Brightness, new Callback(HideResult), null, Globals.BLEND_FACTOR_MEDIUM);
 		}
 
 		private void HideResult()

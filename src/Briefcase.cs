@@ -93,7 +93,7 @@ namespace OI2
 
         public void JoyLeftX(Controller controller, ref float input)
         {
-            if(!locked && Math.Abs(input) > 0.2f)
+            if(!locked && Math.Abs(input) > Globals.DEAD_ZONE)
             {
                 if(state == BriefcaseState.Detonator)
                 {
@@ -138,7 +138,7 @@ namespace OI2
                         {
                             if(player.OpenBurningOilfields.Count > 0)
                             {
-                                OI2.Blender.DoubleBlend(DoubleBlendingType.Brightness,ShowExtinguish,null,0.025f);
+                                OI2.Blender.DoubleBlend(DoubleBlendingType.Brightness,ShowExtinguish,null,Globals.BLEND_FACTOR_MEDIUM);
                             }
                             else
                             {

@@ -104,7 +104,7 @@ namespace OI2
         {
             if (!locked)
             {
-                if (input > 0.2f)
+                if (input > Globals.DEAD_ZONE)
                 {
                     if (cselection < 2) cselection++; else cselection = 0;
                     Soundbox.Play("place", 1.0f, 0.0f, 0.0f);
@@ -112,7 +112,7 @@ namespace OI2
                     return;
                 }
 
-                if (input < -0.2f)
+                if (input < -Globals.DEAD_ZONE)
                 {
                     if (cselection > 0) cselection--; else cselection = 2;
                     Soundbox.Play("place", 1.0f, 0.0f, 0.0f);
@@ -125,7 +125,7 @@ namespace OI2
         {
             if (!locked)
             {
-                if (input > 0.2f)
+                if (input > Globals.DEAD_ZONE)
                 {
                     if (quantities[cselection] > 0)
                     {
@@ -138,7 +138,7 @@ namespace OI2
                     return;
                 }
 
-                if (input < -0.2f)
+                if (input < -Globals.DEAD_ZONE)
                 {
                     if (quantities[cselection] < 5)
                     {
@@ -437,7 +437,7 @@ namespace OI2
 
         private void MonthOverResult()
         {
-            OI2.Blender.DoubleBlend(DoubleBlendingType.Brightness, FadeToOffice, player.FinishMonth, 0.025f);
+            OI2.Blender.DoubleBlend(DoubleBlendingType.Brightness, FadeToOffice, player.FinishMonth, Globals.BLEND_FACTOR_MEDIUM);
         }
 
         private void FadeToOffice()

@@ -158,7 +158,7 @@ namespace OI2
                 case ComputerState.Main:
                     if (!locked)
                     {
-                        if (x > 0.2f)
+                        if (x > Globals.DEAD_ZONE)
                         {
                             if (mselection.Y == 0)
                             {
@@ -185,7 +185,7 @@ namespace OI2
                             Soundbox.Play("place", 1f, 0f, 0f);
                             Lock();
                         }
-                        else if (x < -0.2f)
+                        else if (x < -Globals.DEAD_ZONE)
                         {
                             if (mselection.Y == 0)
                             {
@@ -212,7 +212,7 @@ namespace OI2
                             Soundbox.Play("place", 1f, 0f, 0f);
                             Lock();
                         }
-                        else if (y > 0.2f)
+                        else if (y > Globals.DEAD_ZONE)
                         {
                             if (mselection.X < 2)
                             {
@@ -228,7 +228,7 @@ namespace OI2
                                 Lock();
                             }
                         }
-                        else if (y < -0.2f)
+                        else if (y < -Globals.DEAD_ZONE)
                         {
                             if (mselection.X < 2)
                             {
@@ -249,7 +249,7 @@ namespace OI2
                 case ComputerState.Buy:
                     if (!locked)
                     {
-                        if (Math.Abs(x) > 0.2f)
+                        if (Math.Abs(x) > Globals.DEAD_ZONE)
                         {
                             if (bselection.X == 0)
                             {
@@ -267,7 +267,7 @@ namespace OI2
                 case ComputerState.Sell:
                     if (!locked)
                     {
-                        if (Math.Abs(x) > 0.2f)
+                        if (Math.Abs(x) > Globals.DEAD_ZONE)
                         {
                             if (sselection.X == 0)
                             {
@@ -448,7 +448,7 @@ namespace OI2
                         {
                             if (!player.AddDay())
                             {
-                                OI2.Blender.DoubleBlend(DoubleBlendingType.Brightness, new Callback(ShowDrillOilfield), null, 0.025f);
+                                OI2.Blender.DoubleBlend(DoubleBlendingType.Brightness, new Callback(ShowDrillOilfield), null, Globals.BLEND_FACTOR_MEDIUM);
                             }
                             else
                             {
@@ -459,7 +459,7 @@ namespace OI2
                         {
                             if (!player.AddDay())
                             {
-                                OI2.Blender.DoubleBlend(DoubleBlendingType.Brightness, new Callback(ShowStatistics), null, 0.025f);
+                                OI2.Blender.DoubleBlend(DoubleBlendingType.Brightness, new Callback(ShowStatistics), null, Globals.BLEND_FACTOR_MEDIUM);
                             }
                             else
                             {
@@ -470,7 +470,7 @@ namespace OI2
                         {
                             if (!player.AddDay())
                             {
-                                OI2.Blender.DoubleBlend(DoubleBlendingType.Brightness, new Callback(ShowExpertise), null, 0.025f);
+                                OI2.Blender.DoubleBlend(DoubleBlendingType.Brightness, new Callback(ShowExpertise), null, Globals.BLEND_FACTOR_MEDIUM);
                             }
                             else
                             {
@@ -483,7 +483,7 @@ namespace OI2
                         {
                             if (!player.AddDay())
                             {
-                                OI2.Blender.DoubleBlend(DoubleBlendingType.Brightness, new Callback(ShowBuyOilfield), null, 0.025f);
+                                OI2.Blender.DoubleBlend(DoubleBlendingType.Brightness, new Callback(ShowBuyOilfield), null, Globals.BLEND_FACTOR_MEDIUM);
                             }
                             else
                             {
@@ -494,7 +494,7 @@ namespace OI2
                         {
                             if (!player.AddDay())
                             {
-                                OI2.Blender.DoubleBlend(DoubleBlendingType.Brightness, new Callback(ShowBuyTanks), null, 0.025f);
+                                OI2.Blender.DoubleBlend(DoubleBlendingType.Brightness, new Callback(ShowBuyTanks), null, Globals.BLEND_FACTOR_MEDIUM);
                             }
                             else
                             {
@@ -508,7 +508,7 @@ namespace OI2
                         {
                             if (!player.AddDay())
                             {
-                                OI2.Blender.DoubleBlend(DoubleBlendingType.Brightness, new Callback(ShowSellOilfield), null, 0.025f);
+                                OI2.Blender.DoubleBlend(DoubleBlendingType.Brightness, new Callback(ShowSellOilfield), null, Globals.BLEND_FACTOR_MEDIUM);
                             }
                             else
                             {
@@ -519,7 +519,7 @@ namespace OI2
                         {
                             if (!player.AddDay())
                             {
-                                OI2.Blender.DoubleBlend(DoubleBlendingType.Brightness, new Callback(ShowSellOil), null, 0.025f);
+                                OI2.Blender.DoubleBlend(DoubleBlendingType.Brightness, new Callback(ShowSellOil), null, Globals.BLEND_FACTOR_MEDIUM);
                             }
                             else
                             {
@@ -541,7 +541,7 @@ namespace OI2
                 switch (state)
                 {
                     case ComputerState.Main:
-                        OI2.Blender.DoubleBlend(DoubleBlendingType.Brightness,new Callback(HideToOffice), null, 0.025f);
+                        OI2.Blender.DoubleBlend(DoubleBlendingType.Brightness,new Callback(HideToOffice), null, Globals.BLEND_FACTOR_MEDIUM);
                         break;
                     case ComputerState.Buy:
                         state = ComputerState.Main;
@@ -805,7 +805,7 @@ namespace OI2
         }
         private void MonthOverResult()
         {
-            OI2.Blender.DoubleBlend(DoubleBlendingType.Brightness, new Callback(FadeToOffice), new Callback(player.FinishMonth), 0.025f);
+            OI2.Blender.DoubleBlend(DoubleBlendingType.Brightness, new Callback(FadeToOffice), new Callback(player.FinishMonth), Globals.BLEND_FACTOR_MEDIUM);
         }
         private void FadeToOffice()
         {

@@ -120,12 +120,12 @@ namespace OI2
         {
             if (!this.locked)
             {
-                if (input > 0.2f)
+                if (input > Globals.DEAD_ZONE)
                 {
                     this.MoveSelector(Direction.Right);
                     Lock();
                 }
-                else if (input < -0.2f)
+                else if (input < -Globals.DEAD_ZONE)
                 {
                     this.MoveSelector(Direction.Left);
                     Lock();
@@ -136,12 +136,12 @@ namespace OI2
         {
             if (!this.locked)
             {
-                if (input > 0.2f)
+                if (input > Globals.DEAD_ZONE)
                 {
                     this.MoveSelector(Direction.Down);
                     Lock();
                 }
-                else if (input < -0.2f)
+                else if (input < -Globals.DEAD_ZONE)
                 {
                     this.MoveSelector(Direction.Up);
                     Lock();
@@ -634,7 +634,7 @@ namespace OI2
         }
         private void MonthOverResult()
         {
-            OI2.Blender.DoubleBlend(DoubleBlendingType.Brightness, new Callback(FadeToOffice), new Callback(this.player.FinishMonth), 0.025f);
+            OI2.Blender.DoubleBlend(DoubleBlendingType.Brightness, new Callback(FadeToOffice), new Callback(this.player.FinishMonth), Globals.BLEND_FACTOR_MEDIUM);
         }
         private void FadeToOffice()
         {

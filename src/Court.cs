@@ -123,7 +123,7 @@ namespace OI2
 		{
 			if (wait == 0 && state == CourtState.Finish)
 			{
-				OI2.Blender.DoubleBlend(DoubleBlendingType.Brightness, new Callback(this.Hide), new Callback(this.callback), 0.025f);
+				OI2.Blender.DoubleBlend(DoubleBlendingType.Brightness, new Callback(this.Hide), new Callback(this.callback), Globals.BLEND_FACTOR_MEDIUM);
 			}
 		}
 
@@ -131,7 +131,7 @@ namespace OI2
 		{
 			if (wait == 0 && state == CourtState.Finish)
 			{
-				OI2.Blender.DoubleBlend(DoubleBlendingType.Brightness, new Callback(this.Hide), new Callback(this.callback), 0.025f);
+				OI2.Blender.DoubleBlend(DoubleBlendingType.Brightness, new Callback(this.Hide), new Callback(this.callback), Globals.BLEND_FACTOR_MEDIUM);
 			}
 		}
 

@@ -90,7 +90,7 @@ namespace OI2
         {
             if(!locked)
             {
-                if (input > 0.2f)
+                if (input > Globals.DEAD_ZONE)
                 {
                     switch (state)
                     {
@@ -108,7 +108,7 @@ namespace OI2
                     Soundbox.Play("place", 1f, 0, 0);
                     Lock();
                 }
-                else if (input < -0.2f)
+                else if (input < -Globals.DEAD_ZONE)
                 {
                     switch (state)
                     {
@@ -133,7 +133,7 @@ namespace OI2
         {
             if (!locked)
             {
-                if (input > 0.2f)
+                if (input > Globals.DEAD_ZONE)
                 {
                     switch (state)
                     {
@@ -150,7 +150,7 @@ namespace OI2
                     }
                     Lock();
                 }
-                else if (input < -0.2f)
+                else if (input < -Globals.DEAD_ZONE)
                 {
                     switch (state)
                     {

@@ -161,12 +161,12 @@ namespace OI2
                             if(uanimation < 2400) uanimation += 100;
                             else uanimation = 900;
                             if (tanimation < 270) tanimation += 1;
-                            else OI2.Blender.DoubleBlend(DoubleBlendingType.Brightness, new Callback(Hide), null, 0.025f);
+                            else OI2.Blender.DoubleBlend(DoubleBlendingType.Brightness, new Callback(Hide), null, Globals.BLEND_FACTOR_MEDIUM);
                             break;
                         case DrillingState.Failed:
                             // Hide the view when the fat lady sing
                             if (tanimation < 135) tanimation += 1;
-                            else OI2.Blender.DoubleBlend(DoubleBlendingType.Brightness, new Callback(Hide), null, 0.025f);
+                            else OI2.Blender.DoubleBlend(DoubleBlendingType.Brightness, new Callback(Hide), null, Globals.BLEND_FACTOR_MEDIUM);
                             break;
                     }
                 }

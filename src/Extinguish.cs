@@ -115,7 +115,7 @@ namespace OI2
                     if (Extinguish.state == ExtinguishState.Extinguish || Extinguish.state == ExtinguishState.Finish)
                     {
                         input = GamePad.GetState(player.Index).ThumbSticks.Left;
-                        if (Math.Abs(input.X) < 0.2f && Math.Abs(input.Y) < 0.2f)
+                        if (Math.Abs(input.X) < Globals.DEAD_ZONE && Math.Abs(input.Y) < Globals.DEAD_ZONE)
                         {
                             if (GamePad.GetState(player.Index).DPad.Left == ButtonState.Pressed)
                             {
@@ -426,7 +426,7 @@ namespace OI2
 
         private void FinishExtinguish()
         {
-            OI2.Blender.DoubleBlend(DoubleBlendingType.Brightness, new Callback(Hide), null, 0.025f);
+            OI2.Blender.DoubleBlend(DoubleBlendingType.Brightness, new Callback(Hide), null, Globals.BLEND_FACTOR_MEDIUM);
         }
 
         #region Getter / Setter

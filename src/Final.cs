@@ -92,7 +92,7 @@ namespace OI2
 
         public void A_R(Controller controller)
         {
-            OI2.Blender.DoubleBlend(DoubleBlendingType.Brightness, new Callback(Hide), null, 0.025f);
+            OI2.Blender.DoubleBlend(DoubleBlendingType.Brightness, new Callback(Hide), null, Globals.BLEND_FACTOR_MEDIUM);
             Soundbox.Play("place", 1, 0, 0);
         }
 

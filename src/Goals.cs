@@ -185,11 +185,11 @@ namespace OI2
             switch (state)
             {
                 case GoalsState.Result:
-                    OI2.Blender.DoubleBlend(DoubleBlendingType.Brightness, new Callback(ShowStatistics), null, 0.025f);
+                    OI2.Blender.DoubleBlend(DoubleBlendingType.Brightness, new Callback(ShowStatistics), null, Globals.BLEND_FACTOR_MEDIUM);
                     break;
 
                 case GoalsState.Statistics:
-                    OI2.Blender.DoubleBlend(DoubleBlendingType.Brightness, new Callback(ShowPlayerSetup), null, 0.025f);
+                    OI2.Blender.DoubleBlend(DoubleBlendingType.Brightness, new Callback(ShowPlayerSetup), null, Globals.BLEND_FACTOR_MEDIUM);
                     break;
             }
             Soundbox.Play("place", 1, 0, 0);

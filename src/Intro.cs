@@ -74,13 +74,13 @@ namespace OI2
                     if (wait > 0)
                         wait--;
                     else
-                        OI2.Blender.DoubleBlend(DoubleBlendingType.Brightness, SwitchToTalreRen, null, 25 * .001f);
+                        OI2.Blender.DoubleBlend(DoubleBlendingType.Brightness, SwitchToTalreRen, null, Globals.BLEND_FACTOR_MEDIUM);
                     break;
                 case IntroState.TalreRen:
                     if (wait > 0)
                         wait--;
                     else
-                        OI2.Blender.DoubleBlend(DoubleBlendingType.Brightness, SwitchToTitleScreen, null, 25 * 0.001f);
+                        OI2.Blender.DoubleBlend(DoubleBlendingType.Brightness, SwitchToTitleScreen, null, Globals.BLEND_FACTOR_MEDIUM);
                     break;
                 case IntroState.TitleScreen:
                     if (wait > 0)
@@ -93,7 +93,7 @@ namespace OI2
                             if (padState.Buttons.Start == ButtonState.Pressed || GamePad.GetState((PlayerIndex)i).Buttons.A == ButtonState.Pressed)
                             {
                                 cindex = (PlayerIndex)i;
-                                OI2.Blender.DoubleBlend(DoubleBlendingType.Brightness, SwitchToPlayerSetup, null, 25 * 0.001f);
+                                OI2.Blender.DoubleBlend(DoubleBlendingType.Brightness, SwitchToPlayerSetup, null, Globals.BLEND_FACTOR_MEDIUM);
                                 Soundbox.Play("place", 1f, 0f, 0f);
                                 started = true;
                             }

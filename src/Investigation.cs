@@ -98,7 +98,7 @@ namespace OI2
         {
             if (!locked)
             {
-                if (input > 0.2f)
+                if (input > Globals.DEAD_ZONE)
                 {
                     if (cselection < 3)
                     {
@@ -108,7 +108,7 @@ namespace OI2
                     Soundbox.Play("place", 1.0f, 0, 0);
                     Lock();
                 }
-                else if (input < -0.2f)
+                else if (input < -Globals.DEAD_ZONE)
                 {
                     if (cselection > 0)
                     {

@@ -326,21 +326,21 @@ namespace OI2
                 {
                     if (!opt1p && !opt2p)
                     {
-                        if (cselection == 0 && input > 0.2f) { cselection = 1; Soundbox.Play("place", 1, 0, 0); Lock(); }
-                        else if (cselection == 1 && input < -0.2f) { cselection = 0; Soundbox.Play("place", 1, 0, 0); Lock(); }
+                        if (cselection == 0 && input > Globals.DEAD_ZONE) { cselection = 1; Soundbox.Play("place", 1, 0, 0); Lock(); }
+                        else if (cselection == 1 && input < -Globals.DEAD_ZONE) { cselection = 0; Soundbox.Play("place", 1, 0, 0); Lock(); }
                     }
                 }
                 else if (style == MessageStyle.Triple)
                 {
                     if (!opt1p && !opt2p && !opt3p)
                     {
-                        if (input > 0.2f)
+                        if (input > Globals.DEAD_ZONE)
                         {
                             if (cselection < 2) cselection++;
                             else cselection = 0;
                             Soundbox.Play("place", 1, 0, 0); Lock();
                         }
-                        else if (input < -0.2f)
+                        else if (input < -Globals.DEAD_ZONE)
                         {
                             if (cselection > 0) cselection--;
                             else cselection = 2;

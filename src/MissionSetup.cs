@@ -112,12 +112,12 @@ namespace OI2
                     GamePadState pad = GamePad.GetState((PlayerIndex)a);
                     float input = -pad.ThumbSticks.Left.Y;
 
-                    if (input > 0.2f)
+                    if (input > Globals.DEAD_ZONE)
                     {
                         MoveSelector(Direction.Down);
                         Lock();
                     }
-                    else if (input < -0.2f)
+                    else if (input < -Globals.DEAD_ZONE)
                     {
                         MoveSelector(Direction.Up);
                         Lock();
@@ -147,7 +147,7 @@ namespace OI2
                     {
                         if (pstate[a].Buttons.B == ButtonState.Pressed)
                         {
-                            OI2.Blender.DoubleBlend(DoubleBlendingType.Brightness, new Callback(ShowPlayerSetup), null, 0.025f);
+                            OI2.Blender.DoubleBlend(DoubleBlendingType.Brightness, new Callback(ShowPlayerSetup), null, Globals.BLEND_FACTOR_MEDIUM);
                             Soundbox.Play("place", 1.0f, 0, 0);
                             Lock();
                         }
@@ -411,7 +411,7 @@ namespace OI2
 
             OI2.NewGame((Mission)cselection);
 
-            OI2.Blender.DoubleBlend(DoubleBlendingType.Brightness, new Callback(StartGame), null, 0.025f);
+            OI2.Blender.DoubleBlend(DoubleBlendingType.Brightness, new Callback(StartGame), null, Globals.BLEND_FACTOR_MEDIUM);
         }
 
         private void StartGame()

@@ -304,38 +304,38 @@ namespace OI2
                                 {
                                     if (OI2.BestPlayer.IsCPU == true)
                                     {
-                                        OI2.Blender.DoubleBlend(DoubleBlendingType.Brightness, new Callback(ShowTimeMissionGoalLost), null, 0.025f);
+                                        OI2.Blender.DoubleBlend(DoubleBlendingType.Brightness, new Callback(ShowTimeMissionGoalLost), null, Globals.BLEND_FACTOR_MEDIUM);
                                     }
                                     else
                                     {
-                                        OI2.Blender.DoubleBlend(DoubleBlendingType.Brightness, new Callback(ShowTimeMissionGoalWon), null, 0.025f);
+                                        OI2.Blender.DoubleBlend(DoubleBlendingType.Brightness, new Callback(ShowTimeMissionGoalWon), null, Globals.BLEND_FACTOR_MEDIUM);
                                     }
                                 }
                                 else if ((OI2.Mission == Mission.Capital) && (OI2.HasAnyoneReachedCapitalGoal == true))
                                 {
                                     if (OI2.BestPlayer.IsCPU == true)
                                     {
-                                        OI2.Blender.DoubleBlend(DoubleBlendingType.Brightness, new Callback(ShowTimeMissionGoalLost), null, 0.025f);
+                                        OI2.Blender.DoubleBlend(DoubleBlendingType.Brightness, new Callback(ShowTimeMissionGoalLost), null, Globals.BLEND_FACTOR_MEDIUM);
                                     }
                                     else
                                     {
-                                        OI2.Blender.DoubleBlend(DoubleBlendingType.Brightness, new Callback(ShowTimeMissionGoalWon), null, 0.025f);
+                                        OI2.Blender.DoubleBlend(DoubleBlendingType.Brightness, new Callback(ShowTimeMissionGoalWon), null, Globals.BLEND_FACTOR_MEDIUM);
                                     }
                                 }
                                 else if ((OI2.Mission == Mission.Share) && (OI2.HasAnyoneReachedMarketShareGoal == true))
                                 {
                                     if (OI2.BestPlayer.IsCPU == true)
                                     {
-                                        OI2.Blender.DoubleBlend(DoubleBlendingType.Brightness, new Callback(ShowTimeMissionGoalLost), null, 0.025f);
+                                        OI2.Blender.DoubleBlend(DoubleBlendingType.Brightness, new Callback(ShowTimeMissionGoalLost), null, Globals.BLEND_FACTOR_MEDIUM);
                                     }
                                     else
                                     {
-                                        OI2.Blender.DoubleBlend(DoubleBlendingType.Brightness, new Callback(ShowTimeMissionGoalWon), null, 0.025f);
+                                        OI2.Blender.DoubleBlend(DoubleBlendingType.Brightness, new Callback(ShowTimeMissionGoalWon), null, Globals.BLEND_FACTOR_MEDIUM);
                                     }
                                 }
                                 else
                                 {
-                                    OI2.Blender.DoubleBlend(DoubleBlendingType.Brightness, new Callback(Hide), null, 0.025f);
+                                    OI2.Blender.DoubleBlend(DoubleBlendingType.Brightness, new Callback(Hide), null, Globals.BLEND_FACTOR_MEDIUM);
                                 }
                                 Lock1(); // wait some time till processing controller again
                             }

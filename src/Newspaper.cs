@@ -65,12 +65,12 @@ namespace OI2 {
 
         public void JoyLeftX(Controller controller, ref float input) {
             if (!locked) {
-                if (input > 0.2f) {
+                if (input > Globals.DEAD_ZONE) {
                     if (news1.Count > 1) {
                         NextArticle();
                         Lock();
                     }
-                } else if (input < -0.2f) {
+                } else if (input < -Globals.DEAD_ZONE) {
                     if (news1.Count > 1) {
                         PreviousArticle();
                         Lock();
@@ -94,7 +94,7 @@ namespace OI2 {
             }
         }
         public void B_R(Controller controller) {
-            OI2.Blender.DoubleBlend(DoubleBlendingType.Brightness, new Callback(Hide), null, 0.025f);
+            OI2.Blender.DoubleBlend(DoubleBlendingType.Brightness, new Callback(Hide), null, Globals.BLEND_FACTOR_MEDIUM);
             Soundbox.Play("newspaper", 1f, 0f, 0f);
         }
 

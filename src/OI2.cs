@@ -89,7 +89,7 @@ namespace OI2
 
                 //fade
                 OI2.Blender.Brightness = 0.0f;
-                blender.SingleBlend(SingleBlendingType.FadeIn,null,0.025f);
+                blender.SingleBlend(SingleBlendingType.FadeIn,null,Globals.BLEND_FACTOR_MEDIUM);
             }
             else
             {
@@ -394,11 +394,11 @@ namespace OI2
             RevokePlayerFocus();
             if(cplayer < CountHumanPlayers()-1)
             {
-                Blender.DoubleBlend(DoubleBlendingType.Brightness,ShowNextPlayer,null,0.025f);
+                Blender.DoubleBlend(DoubleBlendingType.Brightness,ShowNextPlayer,null,Globals.BLEND_FACTOR_MEDIUM);
             }
             else
             {
-                Blender.DoubleBlend(DoubleBlendingType.Brightness,ShowMonthend,null,0.025f);
+                Blender.DoubleBlend(DoubleBlendingType.Brightness,ShowMonthend,null,Globals.BLEND_FACTOR_MEDIUM);
             }
         }
 

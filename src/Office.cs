@@ -416,7 +416,7 @@ namespace OI2
 		{
 			if (!locked)
 			{
-				if (input > 0.2f) {
+				if (input > Globals.DEAD_ZONE) {
 					// Move right
 					switch (state)
 					{
@@ -459,7 +459,7 @@ namespace OI2
 					SetActionString(null);
 					Lock();
 				
-				} else if (input < -0.2f) {
+				} else if (input < -Globals.DEAD_ZONE) {
 					// Move left
 					switch (state)
 					{
@@ -510,7 +510,7 @@ namespace OI2
 			if (!locked)
 			{
 				// Y axis is inversed
-				if (input > 0.2f) {
+				if (input > Globals.DEAD_ZONE) {
 					// Move down
 					switch (state)
 					{
@@ -548,7 +548,7 @@ namespace OI2
 					SetActionString(null);
 					Lock();
 				
-				} else if (input < -0.2f) {
+				} else if (input < -Globals.DEAD_ZONE) {
 					// Move up
 					switch (state)
 					{
@@ -781,15 +781,15 @@ namespace OI2
 						break;
 
 					case OfficeState.Worldmap:
-						OI2.Blender.DoubleBlend(DoubleBlendingType.Brightness, new Callback(ShowWorldmap), null, 0.025f);
+						OI2.Blender.DoubleBlend(DoubleBlendingType.Brightness, new Callback(ShowWorldmap), null, Globals.BLEND_FACTOR_MEDIUM);
 						break;
 
 					case OfficeState.Computer:
-						OI2.Blender.DoubleBlend(DoubleBlendingType.Brightness, new Callback(ShowComputer), null, 0.025f);
+						OI2.Blender.DoubleBlend(DoubleBlendingType.Brightness, new Callback(ShowComputer), null, Globals.BLEND_FACTOR_MEDIUM);
 						break;
 
 					case OfficeState.Newspaper:
-						OI2.Blender.DoubleBlend(DoubleBlendingType.Brightness, new Callback(ShowNewspaper), null, 0.025f);
+						OI2.Blender.DoubleBlend(DoubleBlendingType.Brightness, new Callback(ShowNewspaper), null, Globals.BLEND_FACTOR_MEDIUM);
 						break;
 
 					case OfficeState.Calendar:
@@ -1000,12 +1000,12 @@ namespace OI2
 		
 		private void BankruptResultWon()
 		{
-			OI2.Blender.DoubleBlend(DoubleBlendingType.Brightness, new Callback(ShowWonScreen), null, 0.025f);
+			OI2.Blender.DoubleBlend(DoubleBlendingType.Brightness, new Callback(ShowWonScreen), null, Globals.BLEND_FACTOR_MEDIUM);
 		}
 
 		private void BankruptResultLost()
 		{
-			OI2.Blender.DoubleBlend(DoubleBlendingType.Brightness, new Callback(ShowLostScreen), null, 0.025f);
+			OI2.Blender.DoubleBlend(DoubleBlendingType.Brightness, new Callback(ShowLostScreen), null, Globals.BLEND_FACTOR_MEDIUM);
 		}
 
 		private void AskForFinish(int result)
@@ -1091,7 +1091,7 @@ namespace OI2
 		{
 			if (result == 1)
 			{
-				OI2.Blender.DoubleBlend(DoubleBlendingType.Brightness, new Callback(ShowPlayerSetup), null, 0.025f);
+				OI2.Blender.DoubleBlend(DoubleBlendingType.Brightness, new Callback(ShowPlayerSetup), null, Globals.BLEND_FACTOR_MEDIUM);
 			}
 		}
 
@@ -1099,7 +1099,7 @@ namespace OI2
 		{
 			if (result == 1)
 			{
-				OI2.Blender.DoubleBlend(DoubleBlendingType.Brightness, new Callback(OI2.Game.Exit), null, 0.025f);
+				OI2.Blender.DoubleBlend(DoubleBlendingType.Brightness, new Callback(OI2.Game.Exit), null, Globals.BLEND_FACTOR_MEDIUM);
 			}
 		}
 

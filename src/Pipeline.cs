@@ -337,7 +337,7 @@ namespace OI2
                             }
                             else
                             {
-                                OI2.Blender.DoubleBlend(DoubleBlendingType.Brightness, new Callback(this.Hide), null, 0.025f);
+                                OI2.Blender.DoubleBlend(DoubleBlendingType.Brightness, new Callback(this.Hide), null, Globals.BLEND_FACTOR_MEDIUM);
                             }
                         }
                         else
@@ -348,7 +348,7 @@ namespace OI2
                             }
                             else
                             {
-                                OI2.Blender.DoubleBlend(DoubleBlendingType.Brightness, new Callback(this.Hide), null, 0.025f);
+                                OI2.Blender.DoubleBlend(DoubleBlendingType.Brightness, new Callback(this.Hide), null, Globals.BLEND_FACTOR_MEDIUM);
                             }
                         }
                     }

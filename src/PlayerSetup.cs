@@ -164,12 +164,12 @@ namespace OI2
                     //Eingaben vom ThumbStick
                     #region THUMBSTICK X
                     float rightX = GamePad.GetState((PlayerIndex)i).ThumbSticks.Left.X;
-                    if (rightX > 0.2f)
+                    if (rightX > Globals.DEAD_ZONE)
                     {
                         this.MoveSelector(i, Direction.Right);
                         this.Lock();
                     }
-                    else if (rightX < -0.2f)
+                    else if (rightX < -Globals.DEAD_ZONE)
                     {
                         this.MoveSelector(i, Direction.Left);
                         this.Lock();
@@ -177,12 +177,12 @@ namespace OI2
                     #endregion
                     #region THUMBSTICK Y
                     float rightY = -GamePad.GetState((PlayerIndex)i).ThumbSticks.Left.Y;
-                    if (rightY > 0.2f)
+                    if (rightY > Globals.DEAD_ZONE)
                     {
                         this.MoveSelector(i, Direction.Down);
                         this.Lock();
                     }
-                    else if (rightY < -0.2f)
+                    else if (rightY < -Globals.DEAD_ZONE)
                     {
                         this.MoveSelector(i, Direction.Up);
                         this.Lock();
@@ -246,7 +246,7 @@ namespace OI2
                             {
                                 OI2.Blender.DoubleBlend(
                                     DoubleBlendingType.Brightness,
-                                    this.ShowMissionSetup, null, 0.025f);
+                                    this.ShowMissionSetup, null, Globals.BLEND_FACTOR_MEDIUM);
                             }
                             else
                             {

@@ -134,7 +134,7 @@ namespace OI2
 			if ( locked )
 				return;
 
-			if ( input > 0.2f )
+			if ( input > Globals.DEAD_ZONE )
 			{
 				switch ( state )
 				{
@@ -173,7 +173,7 @@ namespace OI2
 				}
 				Lock ();
 			}
-			else if ( input < -0.2f )
+			else if ( input < -Globals.DEAD_ZONE )
 			{
 				switch ( state )
 				{
@@ -219,7 +219,7 @@ namespace OI2
 			if ( locked )
 				return;
 
-			if ( input > 0.2f )
+			if ( input > Globals.DEAD_ZONE )
 			{
 				switch ( state )
 				{
@@ -234,7 +234,7 @@ namespace OI2
 				}
 				Lock();
 			}
-			else if ( input < -0.2f )
+			else if ( input < -Globals.DEAD_ZONE )
 			{
 				switch ( state )
 				{

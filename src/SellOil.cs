@@ -58,10 +58,10 @@ namespace OI2 {
 
         public void JoyLeftY(Controller controller, ref float input) {
             if (!locked) {
-                if (input > 0.2f) {
+                if (input > Globals.DEAD_ZONE) {
                     Decrease(20000);
                     Lock();
-                } else if (input < -0.2f) {
+                } else if (input < -Globals.DEAD_ZONE) {
                     Increase(20000);
                     Lock();
                 }
@@ -189,7 +189,7 @@ namespace OI2 {
         #region Pipeline
 
         private void BlendPipeline() {
-            OI2.Blender.DoubleBlend(DoubleBlendingType.Brightness, new Callback(ShowPipeline), null, 0.025f);
+            OI2.Blender.DoubleBlend(DoubleBlendingType.Brightness, new Callback(ShowPipeline), null, Globals.BLEND_FACTOR_MEDIUM);
         }
 
         void ShowPipeline() {
@@ -265,7 +265,7 @@ namespace OI2 {
         }
 
         void MonthOverResult() {
-            OI2.Blender.DoubleBlend(DoubleBlendingType.Brightness, new Callback(FadeToOffice), new Callback(player.FinishMonth), 0.025f);
+            OI2.Blender.DoubleBlend(DoubleBlendingType.Brightness, new Callback(FadeToOffice), new Callback(player.FinishMonth), Globals.BLEND_FACTOR_MEDIUM);
         }
 
         void FadeToOffice() {

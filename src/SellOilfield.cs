@@ -73,12 +73,12 @@ namespace OI2
         {
             if (!locked)
             {
-                if (input > 0.2f)
+                if (input > Globals.DEAD_ZONE)
                 {
                     Increase();
                     Lock();
                 }
-                else if (input < -0.2f)
+                else if (input < -Globals.DEAD_ZONE)
                 {
                     Decrease();
                     Lock();
@@ -220,7 +220,7 @@ namespace OI2
 
         private void MonthOverResult()
         {
-            OI2.Blender.DoubleBlend(DoubleBlendingType.Brightness, new Callback(FadeToOffice), player.FinishMonth, 0.025f);
+            OI2.Blender.DoubleBlend(DoubleBlendingType.Brightness, new Callback(FadeToOffice), player.FinishMonth, Globals.BLEND_FACTOR_MEDIUM);
         }
 
         private void FadeToOffice()

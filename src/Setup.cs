@@ -268,7 +268,7 @@ namespace OI2
 
             if (result == 0)
             {                
-                OI2.Blender.DoubleBlend(DoubleBlendingType.Brightness, ShowPlayerSetup, null, 0.025f);
+                OI2.Blender.DoubleBlend(DoubleBlendingType.Brightness, ShowPlayerSetup, null, Globals.BLEND_FACTOR_MEDIUM);
             }
         }
 

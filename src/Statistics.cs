@@ -86,7 +86,7 @@ namespace OI2
         public void JoyLeftX(Controller controller, ref float input)
         {
             if(!locked){
-                if(input > 0.2f){
+                if(input > Globals.DEAD_ZONE){
                     // increment state
                     switch(state){
                     case StatisticsState.Analysis:
@@ -111,7 +111,7 @@ namespace OI2
 
                     Soundbox.Play("place");
                     Lock();
-                }else if(input < -0.2f){
+                }else if(input < -Globals.DEAD_ZONE){
                     // decrement state
                     switch(state){
                     case StatisticsState.Analysis:
@@ -197,7 +197,7 @@ namespace OI2
 
         public void B_R(Controller controller)
         {
-            OI2.Blender.DoubleBlend(DoubleBlendingType.Brightness, Hide, null, 0.025f);
+            OI2.Blender.DoubleBlend(DoubleBlendingType.Brightness, Hide, null, Globals.BLEND_FACTOR_MEDIUM);
         }
 
         public void JoyLeft(Controller controller, ref float x, ref float y) { }

@@ -484,7 +484,7 @@ namespace OI2
         {
             if (courts.Count > 0)
             {
-                OI2.Blender.DoubleBlend(DoubleBlendingType.Brightness, ShowCourt, null, 0.025f);
+                OI2.Blender.DoubleBlend(DoubleBlendingType.Brightness, ShowCourt, null, Globals.BLEND_FACTOR_MEDIUM);
             }
             else
             {

@@ -215,19 +215,19 @@ namespace OI2
             {
                 if (position.X >= 140 && position.X <= 1116 && position.Y >= 410 && position.Y <= 552)
                 {
-                    if (input.X < -0.2f)
+                    if (input.X < -Globals.DEAD_ZONE)
                     {
                         this.state = WalkingState.Left;
                     }
-                    else if (input.X > 0.2f)
+                    else if (input.X > Globals.DEAD_ZONE)
                     {
                         this.state = WalkingState.Right;
                     }
-                    else if (input.Y < -0.2f)
+                    else if (input.Y < -Globals.DEAD_ZONE)
                     {
                         this.state = WalkingState.Down;
                     }
-                    else if (input.Y > 0.2f)
+                    else if (input.Y > Globals.DEAD_ZONE)
                     {
                         this.state = WalkingState.Up;
                     }

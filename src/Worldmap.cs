@@ -108,16 +108,16 @@ namespace OI2
         {
             if (!locked)
             {
-                if (input > 0.2f) { SelectContinent(Direction.Right); Lock(); }
-                else if (input < -0.2f) { SelectContinent(Direction.Left); Lock(); }
+                if (input > Globals.DEAD_ZONE) { SelectContinent(Direction.Right); Lock(); }
+                else if (input < -Globals.DEAD_ZONE) { SelectContinent(Direction.Left); Lock(); }
             }
         }
         public void JoyLeftY(Controller controller, ref float input)
         {
             if (!locked)
             {
-                if (input > 0.2f) { SelectContinent(Direction.Down); Lock(); }
-                else if (input < -0.2f) { SelectContinent(Direction.Up); Lock(); }
+                if (input > Globals.DEAD_ZONE) { SelectContinent(Direction.Down); Lock(); }
+                else if (input < -Globals.DEAD_ZONE) { SelectContinent(Direction.Up); Lock(); }
             }
         }
         public void DPad(Controller controller, ref float x, ref float y)
@@ -163,7 +163,7 @@ namespace OI2
         }
         public void B_R(Controller controller)
         {
-            OI2.Blender.DoubleBlend(DoubleBlendingType.Brightness, new Callback(Hide), null, 0.025f);
+            OI2.Blender.DoubleBlend(DoubleBlendingType.Brightness, new Callback(Hide), null, Globals.BLEND_FACTOR_MEDIUM);
             Soundbox.Play("map_fade_out");
         }
 
