@@ -265,8 +265,8 @@ namespace OI2
 
         public void EconomicGrowth()
         {
-            float cprice = (float)(float)prices[prices.Count - 1];
-            int cdemand = (int)demands[demands.Count - 1];
+            float cprice = prices[prices.Count - 1];
+            int cdemand = demands[demands.Count - 1];
 
             float supplyDemandRatio = 0f;
             if (continent.LastMonthSellers != 0) supplyDemandRatio = (continent.LastMonthTotalSupplies / continent.LastMonthSellers) / (float)cdemand;
@@ -278,7 +278,7 @@ namespace OI2
                 cdemand = (int)(cdemand * Tools.RandomBetween(0.945f, 0.995f));
             }
 
-            this.demands.Add((int)MathHelper.Clamp(cdemand, 300000, continent.MaxOilVolume));
+            this.demands.Add(MathHelper.Clamp(cdemand, 300000, continent.MaxOilVolume));
 
             // Now we lower the oil price if the oil supply is higher than the demand
             if (supplyDemandRatio > 0)

@@ -490,19 +490,19 @@ namespace OI2
                 switch (difficulty)
                 {
                     case Difficulty.Easy:
-                        int minDays = 25 - (int)MathHelper.Clamp(days, 15, 25);
+                        int minDays = 25 - MathHelper.Clamp(days, 15, 25);
                         score = (int)MathHelper.Clamp((float)((10 - minDays) / 2 + 1), 1, 5);
                         break;
                     case Difficulty.Medium:
-                        int minDays2 = 28 - (int)MathHelper.Clamp(days, 18, 28);
+                        int minDays2 = 28 - MathHelper.Clamp(days, 18, 28);
                         score = (int)MathHelper.Clamp((float)((10 - minDays2) / 2 + 1), 1, 5);
                         break;
                     case Difficulty.Hard:
-                        int minDays3 = 31 - (int)MathHelper.Clamp(days, 21, 31);
+                        int minDays3 = 31 - MathHelper.Clamp(days, 21, 31);
                         score = (int)MathHelper.Clamp((float)((10 - minDays3) / 2 + 1), 1, 5);
                         break;
                     case Difficulty.Impossible:
-                        int minDays4 = 40 - (int)MathHelper.Clamp(days, 30, 40);
+                        int minDays4 = 40 - MathHelper.Clamp(days, 30, 40);
                         score = (int)MathHelper.Clamp((float)((10 - minDays4) / 2 + 1), 1, 5);
                         break;
                 }

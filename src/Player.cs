@@ -444,7 +444,7 @@ namespace OI2
             if (tank.Capacity > 0)
             {
                 // destroy 15 - 40 % of the tank
-                float percentage = (float)Tools.RandomBetween(0, 6) * (float)0.05 + (float)0.15;
+                float percentage = (float)Tools.RandomBetween(0, 6) * 0.05f + 0.15f;
                 tank.Capacity = (int)(tank.Capacity * (1f - percentage));
                 tank.Content = (int)(tank.Content * (1f - percentage));
             }
@@ -1886,15 +1886,15 @@ namespace OI2
             {
                 case Intelligence.Rookie:
                     maxOilfields = 4;
-                    mindeposit = (int)(TotalRunningCosts * (float)0.8) + 500000;
+                    mindeposit = (int)(TotalRunningCosts * 0.8f) + 500000;
                     break;
                 case Intelligence.Skilled:
                     maxOilfields = 5;
-                    mindeposit = (int)(TotalRunningCosts * (float)0.6) + 500000;
+                    mindeposit = (int)(TotalRunningCosts * 0.6f) + 500000;
                     break;
                 case Intelligence.Master:
                     maxOilfields = 6;
-                    mindeposit = (int)(TotalRunningCosts * (float)0.4) + 500000;
+                    mindeposit = (int)(TotalRunningCosts * 0.4f) + 500000;
                     break;
                 default:
                     maxOilfields = 4;
@@ -2287,7 +2287,7 @@ namespace OI2
 
         public float MarketShare
         {
-            get { return (float)GetOilfieldEffectiveOutput(true) / (float)Worldmap.WorldOilOutput * (float)100; }
+            get { return (float)GetOilfieldEffectiveOutput(true) / (float)Worldmap.WorldOilOutput * 100f; }
         }
 
         public List<int> CashHist

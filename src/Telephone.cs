@@ -249,7 +249,7 @@ namespace OI2
         {
             direct.Add(call);
 
-            if (!Enabled && !player.IsMonthCanceled && (object)OI2.CurrentPlayer == (object)player)
+            if (!Enabled && !player.IsMonthCanceled && OI2.CurrentPlayer == player)
             {
                 Soundbox.Play("ring", 1.0f, 0.0f, 0.0f);
             }

@@ -69,7 +69,7 @@ namespace OI2
             batch.Begin(SpriteSortMode.Immediate, BlendState.NonPremultiplied, SamplerState.LinearClamp, DepthStencilState.Default, RasterizerState.CullNone, null, Matrix.CreateScale(1));
 
             batch.Draw(gfxbackground, Vector2.Zero, null, Color.White, 0, Vector2.Zero, Vector2.One, SpriteEffects.None, 0);
-            batch.Draw(gfxicons, new Vector2(160, 538), new Rectangle(87 * 12 + 87 * (int)type, 0, 87, 87), Color.White, 0, Vector2.Zero, new Vector2(50f / (float)87, 50f / (float)87), SpriteEffects.None, 0);
+            batch.Draw(gfxicons, new Vector2(160, 538), new Rectangle(87 * 12 + 87 * (int)type, 0, 87, 87), Color.White, 0, Vector2.Zero, new Vector2(50f / 87f, 50f / 87f), SpriteEffects.None, 0);
 
             batch.DrawString(Fonts.GetFont(22), strcompany, new Vector2(156, 77), Color.White);
             batch.DrawString(Fonts.GetFont(22), strcapital, new Vector2(1133 - Fonts.GetFont(22).MeasureString(strcapital).X, 77), Color.White);
