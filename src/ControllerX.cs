@@ -45,7 +45,7 @@ namespace OI2 {
         public override sealed bool HasForceFeedback {
             get {
                 GamePadCapabilities c = GamePad.GetCapabilities(index);
-                return (c.HasLeftVibrationMotor || GamePad.GetCapabilities(index).HasRightVibrationMotor);
+                return (c.HasLeftVibrationMotor || c.HasRightVibrationMotor);
             }
         }
         public override sealed bool IsConnected {

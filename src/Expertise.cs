@@ -176,11 +176,7 @@ namespace OI2
             {
                 if ( oilfield.Owner != null && oilfield.Owner == player )
                 {
-                    float fdamage = ( oilfield.Damage * 100 );
-                    int idamage = (int)fdamage;
-                    int repairtime = oilfield.DamageDuration;
-
-                    strdamage = Strings.Damage2String( idamage, repairtime );
+                    strdamage = Strings.Damage2String( (int)( oilfield.Damage * 100 ), oilfield.DamageDuration );
                 }
                 else
                     strdamage = "DAMAGED";

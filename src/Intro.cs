@@ -90,7 +90,7 @@ namespace OI2
                         for (int i = 0; i < 4; i++)
                         {
                             GamePadState padState = GamePad.GetState((PlayerIndex)i);
-                            if (padState.Buttons.Start == ButtonState.Pressed || GamePad.GetState((PlayerIndex)i).Buttons.A == ButtonState.Pressed)
+                            if (padState.Buttons.Start == ButtonState.Pressed || padState.Buttons.A == ButtonState.Pressed)
                             {
                                 cindex = (PlayerIndex)i;
                                 OI2.Blender.DoubleBlend(DoubleBlendingType.Brightness, SwitchToPlayerSetup, null, Globals.BLEND_FACTOR_MEDIUM);

@@ -294,9 +294,7 @@ namespace OI2
                 {
                     for (int p = 0; p < 4; p++)
                     {
-                        GamePadState g = GamePad.GetState((Microsoft.Xna.Framework.PlayerIndex)p);
-
-                        if (g.Buttons.A == ButtonState.Released)
+                        if (GamePad.GetState((Microsoft.Xna.Framework.PlayerIndex)p).Buttons.A == ButtonState.Released)
                         {
                             if ((pstate[p].Buttons.A == ButtonState.Pressed))
                             {

@@ -84,7 +84,7 @@ namespace OI2
                 intro = new Intro();
                 intro.Show();
                 sfxmusic.Play(true,1.0f,0,0);
-                Player p = new Player(Intelligence.Master,Company.AllAmerica,OfficeType.TypeA);
+                new Player(Intelligence.Master,Company.AllAmerica,OfficeType.TypeA);
                 GC.Collect();
 
                 //fade

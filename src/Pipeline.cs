@@ -172,34 +172,31 @@ namespace OI2
                     }
                 }
             }
-            Pipe[,] array = this.cpipes;
-            for (int k = 0; k <= array.GetUpperBound(0); k++)
+            for (int k = 0; k <= this.cpipes.GetUpperBound(0); k++)
             {
-                for (int l = 0; l <= array.GetUpperBound(1); l++)
+                for (int l = 0; l <= this.cpipes.GetUpperBound(1); l++)
                 {
-                    Pipe pipe = array[k, l];
+                    Pipe pipe = this.cpipes[k, l];
                     if (pipe != null)
                     {
                         pipe.Draw(this.batch);
                     }
                 }
             }
-            Pipe[,] array2 = this.hpipes;
-            for (int m = 0; m <= array2.GetUpperBound(0); m++)
+            for (int m = 0; m <= this.hpipes.GetUpperBound(0); m++)
             {
-                for (int n = 0; n <= array2.GetUpperBound(1); n++)
+                for (int n = 0; n <= this.hpipes.GetUpperBound(1); n++)
                 {
-                    Pipe pipe2 = array2[m, n];
-                    if (pipe2 != null)
+                    Pipe pipe = this.hpipes[m, n];
+                    if (pipe != null)
                     {
-                        pipe2.Draw(this.batch);
+                        pipe.Draw(this.batch);
                     }
                 }
             }
-            PipelineState pipelineState = this.state;
-            if (pipelineState != PipelineState.Start)
+            if (this.state != PipelineState.Start)
             {
-                if (pipelineState == PipelineState.Build)
+                if (this.state == PipelineState.Build)
                 {
                     if (this.layout.Count > 0)
                     {

@@ -110,9 +110,7 @@ namespace OI2
         {
             if (!Guide.IsVisible)
             {
-                GamePadState state = GamePad.GetState(player.Index);
-
-                if (state.IsConnected)
+                if (GamePad.GetState(player.Index).IsConnected)
                 {
                     if (OI2.Time % 6 == 0 && workerfall >= 530)
                     {
