@@ -212,18 +212,18 @@ namespace OI2
 
                 case MapType.DrillOilfield:
 
-                    Oilfield o2 = this.oilfields[cselection.X, cselection.Y];
+                    Oilfield o = this.oilfields[cselection.X, cselection.Y];
 
-                    if (o2.Owner == this.player)
+                    if (o.Owner == this.player)
                     {
-                        if (o2.Drilled)
+                        if (o.Drilled)
                             Messaging.ShowSingle(IconLeft.Info, IconRight.Company, "OILFIELD ALREADY", "DRILLED.", "", "OKAY", null, this.player, this);
                         else
                             this.AskForDrill(0);
 
                         Soundbox.Play("place");
                     }
-                    else if(o2.Owner!=null)
+                    else if(o.Owner!=null)
                         Messaging.ShowSingle(IconLeft.Attention, IconRight.Company, "THIS OILFIELD", "IS NOT YOURS.", "", "OKAY", null, this.player, this);
 
                     break;
@@ -418,8 +418,8 @@ namespace OI2
                 }
             }
 
-            int num = Tools.RandomBetween(3, 7);
-            for (int k = 0; k < num; k++)
+            int blanks = Tools.RandomBetween(3, 7);
+            for (int k = 0; k < blanks; k++)
             {
                 this.DefineBlankOilfield();
             }
@@ -443,18 +443,18 @@ namespace OI2
             
             try
             {
-                int l = 0;
-                string input = "";
+                int row = 0;
+                string line = "";
                 using System.IO.StreamReader streamReader = new System.IO.StreamReader(TitleContainer.OpenStream("Content/text/worldmap/oilfields_" + continent + ".csv"));
-                while ((input = streamReader.ReadLine()) != null)
+                while ((line = streamReader.ReadLine()) != null)
                 {
-                    string[] array = input.Split(new char[]{':'});
-                    if (!array[0].Substring(0, 1).Equals("#"))
+                    string[] cells = line.Split(new char[]{':'});
+                    if (!cells[0].Substring(0, 1).Equals("#"))
                     {
                         for (int i = 0; i < 8; i++)
                         {
                             string key;
-                            if ((key = array[i].ToUpper()) != null)
+                            if ((key = cells[i].ToUpper()) != null)
                             {
                                 if (!(key == "D"))
                                 {
@@ -464,26 +464,26 @@ namespace OI2
                                         {
                                             if (key == "S")
                                             {
-                                                this.types[i, l] = OilfieldType.Snow;
+                                                this.types[i, row] = OilfieldType.Snow;
                                             }
                                         }
                                         else
                                         {
-                                            this.types[i, l] = OilfieldType.Water;
+                                            this.types[i, row] = OilfieldType.Water;
                                         }
                                     }
                                     else
                                     {
-                                        this.types[i, l] = OilfieldType.Forest;
+                                        this.types[i, row] = OilfieldType.Forest;
                                     }
                                 }
                                 else
                                 {
-                                    this.types[i, l] = OilfieldType.Desert;
+                                    this.types[i, row] = OilfieldType.Desert;
                                 }
                             }
                         }
-                        l++;
+                        row++;
                     }
                 }
                 streamReader.Close();

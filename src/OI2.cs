@@ -233,28 +233,28 @@ namespace OI2
 
         public static int CountHumanPlayers()
         {
-            int num = 0;
+            int count = 0;
             for(int i = 0; i < players.Count; i++)
             {
                 if(!players[i].IsCPU)
                 {
-                    num++;
+                    count++;
                 }
             }
-            return num;
+            return count;
         }
 
         public static int CountActiveHumanPlayers()
         {
-            int num = 0;
+            int count = 0;
             for(int i = 0; i < players.Count; i++)
             {
                 if(!players[i].IsCPU && !players[i].IsBankrupt)
                 {
-                    num++;
+                    count++;
                 }
             }
-            return num;
+            return count;
         }
 
         public static bool AreAllOthersBankrupted()
@@ -322,28 +322,28 @@ namespace OI2
 
         public static int CountCPUs()
         {
-            int num = 0;
+            int count = 0;
             foreach(Player p in OI2.Players)
             {
                 if(p.IsCPU)
                 {
-                    num++;
+                    count++;
                 }
             }
-            return num;
+            return count;
         }
 
         public static int CountHumans()
         {
-            int num = 0;
+            int count = 0;
             foreach(Player p in OI2.Players)
             {
                 if(!p.IsCPU)
                 {
-                    num++;
+                    count++;
                 }
             }
-            return num;
+            return count;
         }
 
         public static void OpenStorage()

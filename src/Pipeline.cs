@@ -681,130 +681,130 @@ namespace OI2
         {
             try
             {
-                int num = 0;
-                string text = "";
+                int row = 0;
+                string line = "";
                 using StreamReader streamReader = new StreamReader(TitleContainer.OpenStream("Content/text/pipeline/level_" + level + ".csv"));
-                while ((text = streamReader.ReadLine()) != null)
+                while ((line = streamReader.ReadLine()) != null)
                 {
-                    string[] array = text.Split(new char[]
+                    string[] cells = line.Split(new char[]
                     {
                         ':'
                     });
                     for (int j = 0; j < 9; j++)
                     {
-                        if (array[j].Substring(0, 1).ToUpper().Equals("X"))
+                        if (cells[j].Substring(0, 1).ToUpper().Equals("X"))
                         {
-                            ObstacleGroup group = this.GetGroup(ObstacleGroupType.G11, int.Parse(array[j].Substring(2, 1)));
-                            group.AddObstacle(int.Parse(array[j].Substring(1, 1)), this.grid[j, num]);
-                            this.obstacles[j, num] = true;
+                            ObstacleGroup group = this.GetGroup(ObstacleGroupType.G11, int.Parse(cells[j].Substring(2, 1)));
+                            group.AddObstacle(int.Parse(cells[j].Substring(1, 1)), this.grid[j, row]);
+                            this.obstacles[j, row] = true;
                         }
                         else
                         {
-                            if (array[j].Substring(0, 1).ToUpper().Equals("Y"))
+                            if (cells[j].Substring(0, 1).ToUpper().Equals("Y"))
                             {
-                                ObstacleGroup group2 = this.GetGroup(ObstacleGroupType.G21, int.Parse(array[j].Substring(2, 1)));
-                                group2.AddObstacle(int.Parse(array[j].Substring(1, 1)), this.grid[j, num]);
-                                this.obstacles[j, num] = true;
+                                ObstacleGroup group = this.GetGroup(ObstacleGroupType.G21, int.Parse(cells[j].Substring(2, 1)));
+                                group.AddObstacle(int.Parse(cells[j].Substring(1, 1)), this.grid[j, row]);
+                                this.obstacles[j, row] = true;
                             }
                             else
                             {
-                                if (array[j].Substring(0, 1).ToUpper().Equals("Z"))
+                                if (cells[j].Substring(0, 1).ToUpper().Equals("Z"))
                                 {
-                                    ObstacleGroup group3 = this.GetGroup(ObstacleGroupType.G22, int.Parse(array[j].Substring(2, 1)));
-                                    group3.AddObstacle(int.Parse(array[j].Substring(1, 1)), this.grid[j, num]);
-                                    this.obstacles[j, num] = true;
+                                    ObstacleGroup group = this.GetGroup(ObstacleGroupType.G22, int.Parse(cells[j].Substring(2, 1)));
+                                    group.AddObstacle(int.Parse(cells[j].Substring(1, 1)), this.grid[j, row]);
+                                    this.obstacles[j, row] = true;
                                 }
                             }
                         }
                     }
-                    num++;
+                    row++;
                 }
                 streamReader.Close();
             }
-            catch (Exception message)
+            catch (Exception e)
             {
-                Console.WriteLine(message.Message);
+                Console.WriteLine(e.Message);
             }
-            foreach (ObstacleGroup current in this.G11)
+            foreach (ObstacleGroup group in this.G11)
             {
-                current.SetRandomObstacleType();
+                group.SetRandomObstacleType();
             }
-            foreach (ObstacleGroup current2 in this.G21)
+            foreach (ObstacleGroup group in this.G21)
             {
-                current2.SetRandomObstacleType();
+                group.SetRandomObstacleType();
             }
-            foreach (ObstacleGroup current3 in this.G22)
+            foreach (ObstacleGroup group in this.G22)
             {
-                current3.SetRandomObstacleType();
+                group.SetRandomObstacleType();
             }
             try
             {
-                int num2 = 0;
-                string text2 = "";
+                int row = 0;
+                string line = "";
                 this.solution = new Dictionary<int, PipePart>();
-                using StreamReader streamReader2 = new StreamReader(TitleContainer.OpenStream("Content/text/pipeline/solution_" + level + ".csv"));
-                while ((text2 = streamReader2.ReadLine()) != null)
+                using StreamReader streamReader = new StreamReader(TitleContainer.OpenStream("Content/text/pipeline/solution_" + level + ".csv"));
+                while ((line = streamReader.ReadLine()) != null)
                 {
-                    string[] array2 = text2.Split(new char[]
+                    string[] cells = line.Split(new char[]
                     {
                         ':'
                     });
                     for (int k = 0; k < 9; k++)
                     {
-                        if (!array2[k].Equals("000") && !array2[k].Equals("SSS") && !array2[k].Equals("FFF"))
+                        if (!cells[k].Equals("000") && !cells[k].Equals("SSS") && !cells[k].Equals("FFF"))
                         {
-                            string text3 = array2[k].Substring(2, 1);
-                            if (text3 != null)
+                            string pipecode = cells[k].Substring(2, 1);
+                            if (pipecode != null)
                             {
-                                if (!(text3 == "H"))
+                                if (!(pipecode == "H"))
                                 {
-                                    if (!(text3 == "V"))
+                                    if (!(pipecode == "V"))
                                     {
-                                        if (!(text3 == "A"))
+                                        if (!(pipecode == "A"))
                                         {
-                                            if (!(text3 == "B"))
+                                            if (!(pipecode == "B"))
                                             {
-                                                if (!(text3 == "C"))
+                                                if (!(pipecode == "C"))
                                                 {
-                                                    if (text3 == "D")
+                                                    if (pipecode == "D")
                                                     {
-                                                        this.solution.Add(int.Parse(array2[k].Substring(0, 2)), new PipePart(new Point(k, num2), PipeType.B5));
+                                                        this.solution.Add(int.Parse(cells[k].Substring(0, 2)), new PipePart(new Point(k, row), PipeType.B5));
                                                     }
                                                 }
                                                 else
                                                 {
-                                                    this.solution.Add(int.Parse(array2[k].Substring(0, 2)), new PipePart(new Point(k, num2), PipeType.B4));
+                                                    this.solution.Add(int.Parse(cells[k].Substring(0, 2)), new PipePart(new Point(k, row), PipeType.B4));
                                                 }
                                             }
                                             else
                                             {
-                                                this.solution.Add(int.Parse(array2[k].Substring(0, 2)), new PipePart(new Point(k, num2), PipeType.B3));
+                                                this.solution.Add(int.Parse(cells[k].Substring(0, 2)), new PipePart(new Point(k, row), PipeType.B3));
                                             }
                                         }
                                         else
                                         {
-                                            this.solution.Add(int.Parse(array2[k].Substring(0, 2)), new PipePart(new Point(k, num2), PipeType.B2));
+                                            this.solution.Add(int.Parse(cells[k].Substring(0, 2)), new PipePart(new Point(k, row), PipeType.B2));
                                         }
                                     }
                                     else
                                     {
-                                        this.solution.Add(int.Parse(array2[k].Substring(0, 2)), new PipePart(new Point(k, num2), PipeType.Vertical));
+                                        this.solution.Add(int.Parse(cells[k].Substring(0, 2)), new PipePart(new Point(k, row), PipeType.Vertical));
                                     }
                                 }
                                 else
                                 {
-                                    this.solution.Add(int.Parse(array2[k].Substring(0, 2)), new PipePart(new Point(k, num2), PipeType.Horizontal));
+                                    this.solution.Add(int.Parse(cells[k].Substring(0, 2)), new PipePart(new Point(k, row), PipeType.Horizontal));
                                 }
                             }
                         }
                     }
-                    num2++;
+                    row++;
                 }
-                streamReader2.Close();
+                streamReader.Close();
             }
-            catch (Exception message2)
+            catch (Exception e)
             {
-                Console.WriteLine(message2.Message);
+                Console.WriteLine(e.Message);
             }
         }
 
@@ -837,29 +837,29 @@ namespace OI2
             switch (type)
             {
                 case ObstacleGroupType.G11:
-                    foreach (ObstacleGroup current in this.G11)
+                    foreach (ObstacleGroup group in this.G11)
                     {
-                        if (current.ID == id)
+                        if (group.ID == id)
                         {
-                            return current;
+                            return group;
                         }
                     }
                     break;
                 case ObstacleGroupType.G21:
-                    foreach (ObstacleGroup current2 in this.G21)
+                    foreach (ObstacleGroup group in this.G21)
                     {
-                        if (current2.ID == id)
+                        if (group.ID == id)
                         {
-                            return current2;
+                            return group;
                         }
                     }
                     break;
                 case ObstacleGroupType.G22:
-                    foreach (ObstacleGroup current3 in this.G22)
+                    foreach (ObstacleGroup group in this.G22)
                     {
-                        if (current3.ID == id)
+                        if (group.ID == id)
                         {
-                            return current3;
+                            return group;
                         }
                     }
                     break;
@@ -883,31 +883,31 @@ namespace OI2
 
         private void NextField(Direction direction)
         {
-            Point point = this.nfield;
+            Point target = this.nfield;
             switch (direction)
             {
                 case Direction.Up:
-                    point.Y--;
+                    target.Y--;
                     break;
                 case Direction.Right:
-                    point.X++;
+                    target.X++;
                     break;
                 case Direction.Down:
-                    point.Y++;
+                    target.Y++;
                     break;
                 case Direction.Left:
-                    point.X--;
+                    target.X--;
                     break;
             }
             if (this.layout[direction] != PipeType.NotAllowed)
             {
-                if (!this.obstacles[this.nfield.X, this.nfield.Y] && point.X >= 0 && point.X <= 8 && point.Y >= 0 && point.Y <= 7 && this.nfield != new Point(0, 0) && this.nfield != new Point(8, 0) && this.nfield != new Point(0, 7) && this.nfield != new Point(8, 7))
+                if (!this.obstacles[this.nfield.X, this.nfield.Y] && target.X >= 0 && target.X <= 8 && target.Y >= 0 && target.Y <= 7 && this.nfield != new Point(0, 0) && this.nfield != new Point(8, 0) && this.nfield != new Point(0, 7) && this.nfield != new Point(8, 7))
                 {
                     if (this.hpipes[this.nfield.X, this.nfield.Y] == null)
                     {
                         this.PlacePipe(this.layout[direction]);
                         this.pnfield = this.nfield;
-                        this.nfield = point;
+                        this.nfield = target;
                         this.playout = new Dictionary<Direction, PipeType>(this.layout);
                         if (this.pdirection != direction)
                         {
@@ -951,14 +951,14 @@ namespace OI2
 
         private void UpdateProgress(Point cfield, bool iscomputer)
         {
-            Vector2 vector = this.grid[cfield.X, cfield.Y];
+            Vector2 position = this.grid[cfield.X, cfield.Y];
             if (iscomputer)
             {
-                this.progress.Y = 5 - (int)(Tools.Distance2D(new Vector2(vector.X + 68f, vector.Y + 68f), new Vector2(776f, 127f)) / 725f * 5f);
+                this.progress.Y = 5 - (int)(Tools.Distance2D(new Vector2(position.X + 68f, position.Y + 68f), new Vector2(776f, 127f)) / 725f * 5f);
             }
             else
             {
-                this.progress.X = 6 - (int)(Tools.Distance2D(new Vector2(vector.X + 68f, vector.Y + 68f), new Vector2(242f, 116f)) / 725f * 5f);
+                this.progress.X = 6 - (int)(Tools.Distance2D(new Vector2(position.X + 68f, position.Y + 68f), new Vector2(242f, 116f)) / 725f * 5f);
             }
         }
 
