@@ -28,7 +28,7 @@ namespace OI2
         private bool locked;
 
         private string[] strprices;
-        private string strcurrencapacity;
+        private string strcurrentcapacity;
         private string strtotalcapacity;
         private string strtotalprice;
 
@@ -64,7 +64,7 @@ namespace OI2
                 }
             }
 
-            batch.DrawString(Fonts.GetFont(22), strcurrencapacity, new Vector2(1012 - Fonts.GetFont(22).MeasureString(strcurrencapacity).X, 136), Color.White);
+            batch.DrawString(Fonts.GetFont(22), strcurrentcapacity, new Vector2(1012 - Fonts.GetFont(22).MeasureString(strcurrentcapacity).X, 136), Color.White);
 
             for (int a = 0; a < strprices.Length; a++)
             {
@@ -403,7 +403,7 @@ namespace OI2
             this.totalcosts = 0;
             this.totalcapacity = 0;
 
-            this.strcurrencapacity = Strings.Barrel2StringB(player.GetTank(continent.Type).Capacity);
+            this.strcurrentcapacity = Strings.Barrel2StringB(player.GetTank(continent.Type).Capacity);
 
             this.strprices = new string[3];
             this.strprices[0] = Strings.Cash2StringF(player.GetTank(continent.Type).Prices[0]);

@@ -36,7 +36,7 @@ namespace OI2
         private List<Vector2> ptowers;
         private int decotowers;
         private int burningtowers;
-        private float towerdamage;
+        private float towerenergy;
         private int wait;
 
         // Members for Instrumentation
@@ -397,10 +397,10 @@ namespace OI2
             for (int i = 0; i < burningtowers; i++)
             {
                 int r = Tools.RandomBetween(0, ptowers.Count);
-                towerdamage = Tools.RandomBetween(MathHelper.Clamp(1 - (oilfield.Damage - 0.15f), 0, 1), MathHelper.Clamp(1 - (oilfield.Damage + 0.05f), 0, 1));
-                towers.Add(new Tower(new Vector2(ptowers[r].X, ptowers[r].Y), BurningState.High, towerdamage));
+                towerenergy = Tools.RandomBetween(MathHelper.Clamp(1 - (oilfield.Damage - 0.15f), 0, 1), MathHelper.Clamp(1 - (oilfield.Damage + 0.05f), 0, 1));
+                towers.Add(new Tower(new Vector2(ptowers[r].X, ptowers[r].Y), BurningState.High, towerenergy));
                 ptowers.RemoveAt(r);
-                Tower.CurrentEnergy += towerdamage;
+                Tower.CurrentEnergy += towerenergy;
             }
         }
 

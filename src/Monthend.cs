@@ -24,8 +24,8 @@ namespace OI2
         private int maxmoney;
         private int moneyfactor;
 
-        private int coincount1 = 0;
-        private int coincount2 = 0;
+        private int invcoins = 0;
+        private int cashcoins = 0;
         private int showcoins = 0;
         private int totalcoins = 0;
 
@@ -171,9 +171,9 @@ namespace OI2
 
                     for (int p = 0; p < mplayers.Count; p++)
                     {
-                        this.coincount1 = mplayers[p].Investments / moneyfactor;
+                        this.invcoins = mplayers[p].Investments / moneyfactor;
 
-                        for (int i = 0; i < coincount1; i++)
+                        for (int i = 0; i < invcoins; i++)
                         {
                             if (csh <= showcoins)
                             {
@@ -182,9 +182,9 @@ namespace OI2
                             }
                         }
 
-                        this.coincount2 = mplayers[p].Cash / moneyfactor;
+                        this.cashcoins = mplayers[p].Cash / moneyfactor;
 
-                        for (int i = 0; i < coincount2; i++)
+                        for (int i = 0; i < cashcoins; i++)
                         {
                             if (csh <= showcoins)
                             {
@@ -302,33 +302,33 @@ namespace OI2
                                 {
                                     if (OI2.BestPlayer.IsCPU == true)
                                     {
-                                        OI2.Blender.DoubleBlend(DoubleBlendingType.Brightness, new Callback(ShowTimeMissionGoalLost), null, Globals.BLEND_FACTOR_MEDIUM);
+                                        OI2.Blender.DoubleBlend(DoubleBlendingType.Brightness, new Callback(ShowMissionGoalLost), null, Globals.BLEND_FACTOR_MEDIUM);
                                     }
                                     else
                                     {
-                                        OI2.Blender.DoubleBlend(DoubleBlendingType.Brightness, new Callback(ShowTimeMissionGoalWon), null, Globals.BLEND_FACTOR_MEDIUM);
+                                        OI2.Blender.DoubleBlend(DoubleBlendingType.Brightness, new Callback(ShowMissionGoalWon), null, Globals.BLEND_FACTOR_MEDIUM);
                                     }
                                 }
                                 else if ((OI2.Mission == Mission.Capital) && (OI2.HasAnyoneReachedCapitalGoal == true))
                                 {
                                     if (OI2.BestPlayer.IsCPU == true)
                                     {
-                                        OI2.Blender.DoubleBlend(DoubleBlendingType.Brightness, new Callback(ShowTimeMissionGoalLost), null, Globals.BLEND_FACTOR_MEDIUM);
+                                        OI2.Blender.DoubleBlend(DoubleBlendingType.Brightness, new Callback(ShowMissionGoalLost), null, Globals.BLEND_FACTOR_MEDIUM);
                                     }
                                     else
                                     {
-                                        OI2.Blender.DoubleBlend(DoubleBlendingType.Brightness, new Callback(ShowTimeMissionGoalWon), null, Globals.BLEND_FACTOR_MEDIUM);
+                                        OI2.Blender.DoubleBlend(DoubleBlendingType.Brightness, new Callback(ShowMissionGoalWon), null, Globals.BLEND_FACTOR_MEDIUM);
                                     }
                                 }
                                 else if ((OI2.Mission == Mission.Share) && (OI2.HasAnyoneReachedMarketShareGoal == true))
                                 {
                                     if (OI2.BestPlayer.IsCPU == true)
                                     {
-                                        OI2.Blender.DoubleBlend(DoubleBlendingType.Brightness, new Callback(ShowTimeMissionGoalLost), null, Globals.BLEND_FACTOR_MEDIUM);
+                                        OI2.Blender.DoubleBlend(DoubleBlendingType.Brightness, new Callback(ShowMissionGoalLost), null, Globals.BLEND_FACTOR_MEDIUM);
                                     }
                                     else
                                     {
-                                        OI2.Blender.DoubleBlend(DoubleBlendingType.Brightness, new Callback(ShowTimeMissionGoalWon), null, Globals.BLEND_FACTOR_MEDIUM);
+                                        OI2.Blender.DoubleBlend(DoubleBlendingType.Brightness, new Callback(ShowMissionGoalWon), null, Globals.BLEND_FACTOR_MEDIUM);
                                     }
                                 }
                                 else
@@ -669,14 +669,14 @@ namespace OI2
             callback.Invoke(); 
         }
 
-        private void ShowTimeMissionGoalWon()
+        private void ShowMissionGoalWon()
         {
             base.Enabled = false;
             base.Visible = false;
             OI2.BestPlayer.Office.ShowWonScreen();
         }
 
-        private void ShowTimeMissionGoalLost()
+        private void ShowMissionGoalLost()
         {
             base.Enabled = false;
             base.Visible = false;

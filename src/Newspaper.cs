@@ -13,7 +13,7 @@ namespace OI2 {
         Player player;
         Callback callback;
 
-        List<GameEvent> news1, news2;
+        List<GameEvent> articles, published;
 
         int carticle;
         string strpage;
@@ -25,8 +25,8 @@ namespace OI2 {
             : base(OI2.Game) {
             Visible = false;
             Enabled = false;
-            news1 = new List<GameEvent>();
-            news2 = new List<GameEvent>();
+            articles = new List<GameEvent>();
+            published = new List<GameEvent>();
             DrawOrder = 1;
             OI2.Game.Components.Add(this);
         }
@@ -66,12 +66,12 @@ namespace OI2 {
         public void JoyLeftX(Controller controller, ref float input) {
             if (!locked) {
                 if (input > Globals.DEAD_ZONE) {
-                    if (news1.Count > 1) {
+                    if (articles.Count > 1) {
                         NextArticle();
                         Lock();
                     }
                 } else if (input < -Globals.DEAD_ZONE) {
-                    if (news1.Count > 1) {
+                    if (articles.Count > 1) {
                         PreviousArticle();
                         Lock();
                     }
@@ -81,12 +81,12 @@ namespace OI2 {
         public void DPad(Controller controller, ref float x, ref float y) {
             if (!locked) {
                 if (x == 1) {
-                    if (news1.Count > 1) {
+                    if (articles.Count > 1) {
                         NextArticle();
                         Lock();
                     }
                 } else if (x == -1) {
-                    if (news1.Count > 1) {
+                    if (articles.Count > 1) {
                         PreviousArticle();
                         Lock();
                     }
@@ -128,37 +128,37 @@ namespace OI2 {
         #endregion
 
         public void PublishArticle(GameEvent article) {
-            news2.Add(article);
+            published.Add(article);
         }
 
         public void UpdateNewspaper() {
-            news1 = Economy.GetGameEvents(OI2.Round);
+            articles = Economy.GetGameEvents(OI2.Round);
             List<GameEvent> remove = new List<GameEvent>();
-            foreach (GameEvent item in news2) {
+            foreach (GameEvent item in published) {
                 if (item.Round == OI2.Round) {
-                    news1.Insert(0, item);
+                    articles.Insert(0, item);
                     remove.Add(item);
                 }
             }
-            foreach (GameEvent item in remove) news2.Remove(item);
+            foreach (GameEvent item in remove) published.Remove(item);
         }
 
         void NextArticle() {
-            if (carticle < news1.Count - 1) {
+            if (carticle < articles.Count - 1) {
                 carticle++;
             } else carticle = 0;
             UpdateStrings();
             Soundbox.Play("newspaper", 1f, 0f, 0f);
-            WriteHeadline(news1[carticle]);
+            WriteHeadline(articles[carticle]);
         }
 
         void PreviousArticle() {
             if (carticle > 0) {
                 carticle--;
-            } else carticle = news1.Count - 1;
+            } else carticle = articles.Count - 1;
             UpdateStrings();
             Soundbox.Play("newspaper", 1f, 0f, 0f);
-            WriteHeadline(news1[carticle]);
+            WriteHeadline(articles[carticle]);
         }
 
         string WriteHeadline(GameEvent article) {
@@ -217,7 +217,7 @@ namespace OI2 {
         }
 
         void UpdateStrings() {
-            if (news1.Count > 0) strpage = "PAGE " + (carticle + 1) + " OF " + (news1.Count);                
+            if (articles.Count > 0) strpage = "PAGE " + (carticle + 1) + " OF " + (articles.Count);                
             else strpage = "PAGE " + (carticle + 1) + " OF 1";
             strdate = player.Day.ToString() + ". " + Strings.Month2String(player.Month);
         }
@@ -230,8 +230,8 @@ namespace OI2 {
 
         void Show() {
             carticle = 0;
-            if (news1.Count > 0) {
-                WriteHeadline(news1[0]);
+            if (articles.Count > 0) {
+                WriteHeadline(articles[0]);
             } else WriteHeadline(null);
             UpdateStrings();
             player.Focus = this;

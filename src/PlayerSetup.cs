@@ -107,7 +107,7 @@ namespace OI2
                 this.batch.Draw(
                     this.gfxcontroller,
                     new Vector2(197 + i * 253, 326),
-                    this.GetContollerRectangle(this.players[i], this.cpus[i]),
+                    this.GetControllerRectangle(this.players[i], this.cpus[i]),
                     Color.White);
                 this.batch.Draw(this.gfxoffice[(int)this.offices[i]], new Vector2(153 + i * 252, 470), null, Color.White, 0.0f, Vector2.Zero, 0.3f, SpriteEffects.None, 0.0f);
             }
@@ -163,26 +163,26 @@ namespace OI2
                 {
                     //Eingaben vom ThumbStick
                     #region THUMBSTICK X
-                    float rightX = GamePad.GetState((PlayerIndex)i).ThumbSticks.Left.X;
-                    if (rightX > Globals.DEAD_ZONE)
+                    float leftX = GamePad.GetState((PlayerIndex)i).ThumbSticks.Left.X;
+                    if (leftX > Globals.DEAD_ZONE)
                     {
                         this.MoveSelector(i, Direction.Right);
                         this.Lock();
                     }
-                    else if (rightX < -Globals.DEAD_ZONE)
+                    else if (leftX < -Globals.DEAD_ZONE)
                     {
                         this.MoveSelector(i, Direction.Left);
                         this.Lock();
                     }
                     #endregion
                     #region THUMBSTICK Y
-                    float rightY = -GamePad.GetState((PlayerIndex)i).ThumbSticks.Left.Y;
-                    if (rightY > Globals.DEAD_ZONE)
+                    float leftY = -GamePad.GetState((PlayerIndex)i).ThumbSticks.Left.Y;
+                    if (leftY > Globals.DEAD_ZONE)
                     {
                         this.MoveSelector(i, Direction.Down);
                         this.Lock();
                     }
-                    else if (rightY < -Globals.DEAD_ZONE)
+                    else if (leftY < -Globals.DEAD_ZONE)
                     {
                         this.MoveSelector(i, Direction.Up);
                         this.Lock();
@@ -432,7 +432,7 @@ namespace OI2
             Soundbox.Play("place");
         }
 
-        private Rectangle GetContollerRectangle(PlayerIndex? pindex, Intelligence cindex)
+        private Rectangle GetControllerRectangle(PlayerIndex? pindex, Intelligence cindex)
         {
             if (pindex == null)
             {

@@ -38,12 +38,12 @@ namespace OI2
 
 		#region Constructor, LoadContent
 
-		public Tower(Vector2 point, BurningState state, float damage)
+		public Tower(Vector2 point, BurningState state, float energy)
 			: base(OI2.Game)
 		{
 			this.position = point;
 			this.state = state;
-			this.energy = damage;
+			this.energy = energy;
 
 			this.Enabled = false;
 			this.Visible = false;

@@ -245,13 +245,13 @@ namespace OilMagnate.Tests
                     attack(AttackType.Oilfields);
                     Assert.True(field.IsBurning);
                     Assert.Equal(CallType.Burning, Last<TelephoneCall>(victim.Telephone, "direct").Type);
-                    Assert.Equal(EventType.OilFieldBurns, Last<GameEvent>(Player.Newspaper, "news2").Headline);
-                    Assert.Equal(victim.Company, Last<GameEvent>(Player.Newspaper, "news2").Company);
+                    Assert.Equal(EventType.OilFieldBurns, Last<GameEvent>(Player.Newspaper, "published").Headline);
+                    Assert.Equal(victim.Company, Last<GameEvent>(Player.Newspaper, "published").Company);
 
                     attack(AttackType.Tanks);
                     Assert.Equal(425000, victim.GetTankCapacity(where)); // the least a strike destroys: 15 %
                     Assert.Equal(CallType.Catastrophe, Last<TelephoneCall>(victim.Telephone, "direct").Type);
-                    Assert.Equal(EventType.TankBurns, Last<GameEvent>(Player.Newspaper, "news2").Headline);
+                    Assert.Equal(EventType.TankBurns, Last<GameEvent>(Player.Newspaper, "published").Headline);
 
                     attack(AttackType.Prices);
                     Assert.True(Last<Fluctuation>(continent.Economy, "pflucts").Trend < 0);

@@ -318,7 +318,7 @@ namespace OilMagnate.Tests
                 for (int round = 1; round <= 12; round++)
                 {
                     TheGame.NewRound();
-                    Events news = (Events)Host.Field(Player.Newspaper, "news1");
+                    Events news = (Events)Host.Field(Player.Newspaper, "articles");
                     Assert.Equal(plans.Where(e => e.Round == round).OrderBy(e => e.GetHashCode()), news.OrderBy(e => e.GetHashCode()));
                 }
             });
