@@ -84,7 +84,7 @@ namespace OI2
         
 	    public override void Update( GameTime time )
 	    {
-            if ( !Microsoft.Xna.Framework.GamerServices.Guide.IsVisible )
+            if ( !Guide.IsVisible )
             {
                 if ( GamePad.GetState( player.Index ).IsConnected )
                 {

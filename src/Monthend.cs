@@ -1,11 +1,12 @@
 using System;
 using System.Collections.Generic;
+using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 
 namespace OI2
 {
-    public class Monthend : Microsoft.Xna.Framework.DrawableGameComponent, IControllable
+    public class Monthend : DrawableGameComponent, IControllable
     {
         #region fields
 
@@ -92,7 +93,7 @@ namespace OI2
 
             for (int p = 0; p < 4; ++p)
             {
-                pstate[p] = GamePad.GetState((Microsoft.Xna.Framework.PlayerIndex)p);
+                pstate[p] = GamePad.GetState((PlayerIndex)p);
             }
         }
 
@@ -119,13 +120,13 @@ namespace OI2
         }
 
 
-        public override void Draw(Microsoft.Xna.Framework.GameTime time)
+        public override void Draw(GameTime time)
         {
-            batch.Begin(SpriteSortMode.Immediate, BlendState.NonPremultiplied, SamplerState.LinearClamp, DepthStencilState.Default, RasterizerState.CullNone, null, Microsoft.Xna.Framework.Matrix.CreateScale(1.0f));
+            batch.Begin(SpriteSortMode.Immediate, BlendState.NonPremultiplied, SamplerState.LinearClamp, DepthStencilState.Default, RasterizerState.CullNone, null, Matrix.CreateScale(1.0f));
 
 
 
-            batch.Draw(gfxbackground, new Microsoft.Xna.Framework.Vector2(0f, 0f), null, Microsoft.Xna.Framework.Color.White, 0f, Microsoft.Xna.Framework.Vector2.Zero, Microsoft.Xna.Framework.Vector2.One, SpriteEffects.None, 0f);
+            batch.Draw(gfxbackground, new Vector2(0f, 0f), null, Color.White, 0f, Vector2.Zero, Vector2.One, SpriteEffects.None, 0f);
 
             switch (state)
             {
@@ -151,9 +152,9 @@ namespace OI2
                             }
                         }
 
-                        batch.Draw(gfxcpumove, new Microsoft.Xna.Framework.Vector2(140f, 86f), null, Microsoft.Xna.Framework.Color.White, 0f, Microsoft.Xna.Framework.Vector2.Zero, Microsoft.Xna.Framework.Vector2.One, SpriteEffects.None, 0f);
-                        batch.Draw(acpus[ccpu].gfxcompany, new Microsoft.Xna.Framework.Vector2(173f, 118f), null, Microsoft.Xna.Framework.Color.White, 0f, Microsoft.Xna.Framework.Vector2.Zero, Microsoft.Xna.Framework.Vector2.One, SpriteEffects.None, 0f);
-                        batch.Draw(gfxprogress, new Microsoft.Xna.Framework.Vector2(543f, 207f), null, new Microsoft.Xna.Framework.Color(0.0f, 0.8f, 0.0f, 0.4f), 0f, Microsoft.Xna.Framework.Vector2.Zero, new Microsoft.Xna.Framework.Vector2(52f, ((float)progress * -1.0f)), SpriteEffects.FlipHorizontally, 0f);
+                        batch.Draw(gfxcpumove, new Vector2(140f, 86f), null, Color.White, 0f, Vector2.Zero, Vector2.One, SpriteEffects.None, 0f);
+                        batch.Draw(acpus[ccpu].gfxcompany, new Vector2(173f, 118f), null, Color.White, 0f, Vector2.Zero, Vector2.One, SpriteEffects.None, 0f);
+                        batch.Draw(gfxprogress, new Vector2(543f, 207f), null, new Color(0.0f, 0.8f, 0.0f, 0.4f), 0f, Vector2.Zero, new Vector2(52f, ((float)progress * -1.0f)), SpriteEffects.FlipHorizontally, 0f);
                     }
                     else
                     {
@@ -164,8 +165,8 @@ namespace OI2
                     break;
 
                 case MonthendState.Coins:
-                    batch.DrawString(Fonts.GetFont(24), strlegend, new Microsoft.Xna.Framework.Vector2((319 - Fonts.GetFont(24).MeasureString(strlegend).X), 116f), Microsoft.Xna.Framework.Color.White);
-                    batch.DrawString(Fonts.GetFont(24), strlegend, new Microsoft.Xna.Framework.Vector2((319 - Fonts.GetFont(24).MeasureString(strlegend).X), 173f), Microsoft.Xna.Framework.Color.White);
+                    batch.DrawString(Fonts.GetFont(24), strlegend, new Vector2((319 - Fonts.GetFont(24).MeasureString(strlegend).X), 116f), Color.White);
+                    batch.DrawString(Fonts.GetFont(24), strlegend, new Vector2((319 - Fonts.GetFont(24).MeasureString(strlegend).X), 173f), Color.White);
 
                     int csh = 0;
 
@@ -177,7 +178,7 @@ namespace OI2
                         {
                             if (csh <= showcoins)
                             {
-                                batch.Draw(gfxgcoin, new Microsoft.Xna.Framework.Vector2((float)(185 + (p * 240) + variance[csh]), (float)(405 - (i * 8))), null, Microsoft.Xna.Framework.Color.White, 0f, Microsoft.Xna.Framework.Vector2.Zero, Microsoft.Xna.Framework.Vector2.One, SpriteEffects.None, 0f);
+                                batch.Draw(gfxgcoin, new Vector2((float)(185 + (p * 240) + variance[csh]), (float)(405 - (i * 8))), null, Color.White, 0f, Vector2.Zero, Vector2.One, SpriteEffects.None, 0f);
                                 csh++;
                             }
                         }
@@ -188,7 +189,7 @@ namespace OI2
                         {
                             if (csh <= showcoins)
                             {
-                                batch.Draw(gfxwcoin, new Microsoft.Xna.Framework.Vector2((float)(262 + (p * 240) + variance[csh]), (float)(453 - (i * 8))), null, Microsoft.Xna.Framework.Color.White, 0f, Microsoft.Xna.Framework.Vector2.Zero, Microsoft.Xna.Framework.Vector2.One, SpriteEffects.None, 0f);
+                                batch.Draw(gfxwcoin, new Vector2((float)(262 + (p * 240) + variance[csh]), (float)(453 - (i * 8))), null, Color.White, 0f, Vector2.Zero, Vector2.One, SpriteEffects.None, 0f);
                                 csh++;
                             }
                         }
@@ -200,15 +201,15 @@ namespace OI2
                         if (stripmove < 6050)
                         {
                             stripmove += 6;
-                            batch.Draw(gfxmessagestrip, new Microsoft.Xna.Framework.Vector2((float)(-stripmove), 530), null, Microsoft.Xna.Framework.Color.White, 0f, Microsoft.Xna.Framework.Vector2.Zero, Microsoft.Xna.Framework.Vector2.One, SpriteEffects.None, 0f);
-                            batch.Draw(gfxmessagestrip, new Microsoft.Xna.Framework.Vector2((float)(1030 - stripmove), 530), null, Microsoft.Xna.Framework.Color.White, 0f, Microsoft.Xna.Framework.Vector2.Zero, Microsoft.Xna.Framework.Vector2.One, SpriteEffects.None, 0f);
-                            batch.Draw(gfxmessagestrip, new Microsoft.Xna.Framework.Vector2((float)(2060 - stripmove), 530), null, Microsoft.Xna.Framework.Color.White, 0f, Microsoft.Xna.Framework.Vector2.Zero, Microsoft.Xna.Framework.Vector2.One, SpriteEffects.None, 0f);
-                            batch.Draw(gfxmessagestrip, new Microsoft.Xna.Framework.Vector2((float)(3090 - stripmove), 530), null, Microsoft.Xna.Framework.Color.White, 0f, Microsoft.Xna.Framework.Vector2.Zero, Microsoft.Xna.Framework.Vector2.One, SpriteEffects.None, 0f);
-                            batch.Draw(gfxmessagestrip, new Microsoft.Xna.Framework.Vector2((float)(4120 - stripmove), 530), null, Microsoft.Xna.Framework.Color.White, 0f, Microsoft.Xna.Framework.Vector2.Zero, Microsoft.Xna.Framework.Vector2.One, SpriteEffects.None, 0f);
-                            batch.Draw(gfxmessagestrip, new Microsoft.Xna.Framework.Vector2((float)(5150 - stripmove), 530), null, Microsoft.Xna.Framework.Color.White, 0f, Microsoft.Xna.Framework.Vector2.Zero, Microsoft.Xna.Framework.Vector2.One, SpriteEffects.None, 0f);
-                            batch.Draw(gfxmessagestrip, new Microsoft.Xna.Framework.Vector2((float)(6180 - stripmove), 530), null, Microsoft.Xna.Framework.Color.White, 0f, Microsoft.Xna.Framework.Vector2.Zero, Microsoft.Xna.Framework.Vector2.One, SpriteEffects.None, 0f);
-                            batch.Draw(gfxmessagestrip, new Microsoft.Xna.Framework.Vector2((float)(7210 - stripmove), 530), null, Microsoft.Xna.Framework.Color.White, 0f, Microsoft.Xna.Framework.Vector2.Zero, Microsoft.Xna.Framework.Vector2.One, SpriteEffects.None, 0f);
-                            batch.DrawString(Fonts.GetFont(24), strmessage, new Microsoft.Xna.Framework.Vector2((1030 - stripmove), 560), Microsoft.Xna.Framework.Color.White);
+                            batch.Draw(gfxmessagestrip, new Vector2((float)(-stripmove), 530), null, Color.White, 0f, Vector2.Zero, Vector2.One, SpriteEffects.None, 0f);
+                            batch.Draw(gfxmessagestrip, new Vector2((float)(1030 - stripmove), 530), null, Color.White, 0f, Vector2.Zero, Vector2.One, SpriteEffects.None, 0f);
+                            batch.Draw(gfxmessagestrip, new Vector2((float)(2060 - stripmove), 530), null, Color.White, 0f, Vector2.Zero, Vector2.One, SpriteEffects.None, 0f);
+                            batch.Draw(gfxmessagestrip, new Vector2((float)(3090 - stripmove), 530), null, Color.White, 0f, Vector2.Zero, Vector2.One, SpriteEffects.None, 0f);
+                            batch.Draw(gfxmessagestrip, new Vector2((float)(4120 - stripmove), 530), null, Color.White, 0f, Vector2.Zero, Vector2.One, SpriteEffects.None, 0f);
+                            batch.Draw(gfxmessagestrip, new Vector2((float)(5150 - stripmove), 530), null, Color.White, 0f, Vector2.Zero, Vector2.One, SpriteEffects.None, 0f);
+                            batch.Draw(gfxmessagestrip, new Vector2((float)(6180 - stripmove), 530), null, Color.White, 0f, Vector2.Zero, Vector2.One, SpriteEffects.None, 0f);
+                            batch.Draw(gfxmessagestrip, new Vector2((float)(7210 - stripmove), 530), null, Color.White, 0f, Vector2.Zero, Vector2.One, SpriteEffects.None, 0f);
+                            batch.DrawString(Fonts.GetFont(24), strmessage, new Vector2((1030 - stripmove), 560), Color.White);
                         }
                         else
                         {
@@ -222,7 +223,7 @@ namespace OI2
             base.Draw(time);
         }
 
-        public override void Update(Microsoft.Xna.Framework.GameTime time)
+        public override void Update(GameTime time)
         {
             if (OI2.Time - tlocked1 > 8)
             {
@@ -294,7 +295,7 @@ namespace OI2
                 {
                     for (int p = 0; p < 4; p++)
                     {
-                        if (GamePad.GetState((Microsoft.Xna.Framework.PlayerIndex)p).Buttons.A == ButtonState.Released)
+                        if (GamePad.GetState((PlayerIndex)p).Buttons.A == ButtonState.Released)
                         {
                             if ((pstate[p].Buttons.A == ButtonState.Pressed))
                             {
@@ -344,7 +345,7 @@ namespace OI2
 
             for (int p = 0; p < 4; ++p)
             {
-                pstate[p] = GamePad.GetState((Microsoft.Xna.Framework.PlayerIndex)p);
+                pstate[p] = GamePad.GetState((PlayerIndex)p);
             }
 
             base.Update(time);

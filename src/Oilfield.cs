@@ -16,7 +16,7 @@ namespace OI2
     /// <summary>
     /// This is a game component that implements IUpdateable.
     /// </summary>
-    public class Oilfield : Microsoft.Xna.Framework.DrawableGameComponent
+    public class Oilfield : DrawableGameComponent
     {
         #region Fields
 

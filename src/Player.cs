@@ -1432,13 +1432,13 @@ namespace OI2
 
         public void SetDrillingSpecialistPrice()
         {
-            int priceadjustment = (int)Microsoft.Xna.Framework.MathHelper.Clamp(investments / 25000000, 0f, 11f);
+            int priceadjustment = (int)MathHelper.Clamp(investments / 25000000, 0f, 11f);
             drillspecprice = Tools.RandomBetween(1500 + priceadjustment * 200, 2801 + priceadjustment * 200) * 1000;
         }
 
         public void SetExtinguishSpecialistPrice()
         {
-            int priceadjustment = (int)Microsoft.Xna.Framework.MathHelper.Clamp(investments / 25000000, 0f, 11f);
+            int priceadjustment = (int)MathHelper.Clamp(investments / 25000000, 0f, 11f);
             extspecprice = Tools.RandomBetween(400 + priceadjustment * 125, 600 + priceadjustment * 125) * 1000;
         }
 
@@ -1695,7 +1695,7 @@ namespace OI2
                 }
             }
 
-            cpudrillspec = cash > 12500000 ? true : false;
+            cpudrillspec = cash > 12500000;
         }
 
         public void CPU_BuyOilfields()

@@ -15,7 +15,7 @@ namespace OI2
     /// <summary>
     /// This is a game component that implements IUpdateable.
     /// </summary>
-    public class Setup : Microsoft.Xna.Framework.DrawableGameComponent, IControllable
+    public class Setup : DrawableGameComponent, IControllable
     {
         #region Fields
 
