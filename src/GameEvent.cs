@@ -20,7 +20,6 @@ namespace OI2
             this.type = headline;
             this.round = round;
             this.duration = duration;
-            this.type = headline;
             this.continent = continent;
             this.company = company;
         }

@@ -134,7 +134,6 @@ namespace OI2
                     else { cselection = 0; }
                     Soundbox.Play("place", 1.0f, 0, 0);
                     Lock();
-                    Lock();
                 }
                 else if (x == -1.0f)
                 {

@@ -1210,7 +1210,6 @@ namespace OI2
 			SetActionString(null);
 
 			isinnerwin = false;
-			player.Focus = this;
 			base.Enabled = true;
 			base.Visible = true;
 		}
