@@ -10,7 +10,7 @@ using TheGame = global::OI2.OI2;
 
 namespace OilMagnate.Tests
 {
-    // Issue 13: a burning oilfield, fought from the office's briefcase: a hired specialist, or the flight and the
+    // A burning oilfield, fought from the office's briefcase: a hired specialist, or the flight and the
     // extinguish mini-game played with the pad
     public class FireTests
     {

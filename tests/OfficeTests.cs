@@ -25,8 +25,8 @@ using VideoEngine = global::OI2.VideoEngine;
 
 namespace OilMagnate.Tests
 {
-    // Issue 10: from the title to the month end (player setup, mission setup, office, month end);
-    // issue 9: the video tutorial, from the mission setup and from the office's Start menu.
+    // From the title to the month end (player setup, mission setup, office, month end);
+    // the video tutorial, from the mission setup and from the office's Start menu.
     public class OfficeTests
     {
         [Fact]
